@@ -1,0 +1,516 @@
+using UnityEngine;
+
+public class PlayManager : MonoBehaviour
+{
+	public GameObject road_root;
+
+	public Light global_SUN;
+
+	public Color[] global_color_preset;
+
+	public RoadZone road_zone_initial;
+
+	public RoadZone road_zone_current;
+
+	public GameObject obstacle_root;
+
+	public rObstacle[] obstacle_pool;
+
+	public ParticleEmitter fx_obstacle_explodeSmoke;
+
+	public int carId;
+
+	public GameObject[] carPlayer_prfb;
+
+	public CarPlayer palyer_car;
+
+	public Transform trfficRoot;
+
+	public GameObject pfb_triggerOvertake;
+
+	public button_state button_brake;
+
+	public button_state button_accel;
+
+	public button_state button_nos;
+
+	public CarCamera carCamera;
+
+	public CopcarsManager copcarManager;
+
+	public GfxManager gfxManager;
+
+	public CarGearFx gearFx;
+
+	public RoadManager roadManager;
+
+	public TrafficMap trafficMap;
+
+	public TrafficModule trafficModule;
+
+	public bool suv_attackMode;
+
+	private float suv_startTime;
+
+	public float suv_timePeriod = 25f;
+
+	private bool suv_strted;
+
+	private int suv_Wanted;
+
+	public int suv_crach_limit = 10;
+
+	public float playercar_intial_offset = 25f;
+
+	public float overtake_distance = 1f;
+
+	public float global_color_fadeDistance = 5f;
+
+	public rObstacle[] obstacle_road = new rObstacle[10];
+
+	public float ai_roadobstacle_safezone = 20f;
+
+	public int trafficCurrentMode = -1;
+
+	public float busted_gravity;
+
+	public float busted_value;
+
+	private float busted_lowspeedtime;
+
+	public float busted_minSpeed = 40f;
+
+	public float busted_factor = 1f;
+
+	public float stats_distance;
+
+	public int stats_overtake_count;
+
+	public float stats_airTime;
+
+	public float stats_airTime_single;
+
+	public int stats_destructions;
+
+	private int module_limit;
+
+	private int module_passed;
+
+	public int module_max = 2;
+
+	public int module_min = 1;
+
+	private float flow_limit;
+
+	private float flow_passed;
+
+	public float flow_max = 500f;
+
+	public float flow_min = 200f;
+
+	private float distance_at_switch;
+
+	private float last_player_pos;
+
+	private float distance_switch_relay = 10f;
+
+	public float road_tramplinBig_distance;
+
+	public bool paused;
+
+	public bool intro_mode = true;
+
+	public float st_leveltime;
+
+	private void Awake()
+	{
+		if (SessionManager.instance != null)
+		{
+			carId = SessionManager.instance.playerCar_id;
+		}
+		// carId comes from the session when one exists, else the inspector value; it must index
+		// carPlayer_prfb.
+		GameObject gameObject = Object.Instantiate(carPlayer_prfb[carId], Vector3.zero, Quaternion.identity) as GameObject;
+		palyer_car = gameObject.GetComponent<CarPlayer>();
+		palyer_car.transform.parent = trfficRoot;
+		carCamera.target = palyer_car.transform;
+		carCamera.car_player = palyer_car;
+		palyer_car.car_cam = carCamera;
+		palyer_car.playManager = this;
+		gearFx.car_control = palyer_car;
+		gearFx.carSound = palyer_car.GetComponent<CarSound>();
+		gfxManager.fx_stoplightProjector = palyer_car.fx_stoplightProjector.transform;
+	}
+
+	private void Start()
+	{
+		paused = false;
+		Time.timeScale = 1f;
+		last_player_pos = palyer_car.transform.position.z;
+		module_limit = Random.Range(module_min, module_max + 1);
+		flow_limit = Random.Range(flow_min, flow_max);
+		obstacle_pool = new rObstacle[obstacle_root.transform.childCount];
+		// Replaces the array sized just above; the pool becomes every rObstacle under the root,
+		// including nested ones.
+		obstacle_pool = obstacle_root.GetComponentsInChildren<rObstacle>();
+		rObstacle[] array = obstacle_pool;
+		foreach (rObstacle rObstacle2 in array)
+		{
+			rObstacle2.gameObject.SetActive(false);
+		}
+		// Runs before the start offset is applied; stats_distance is 0 here, so no obstacles are
+		// placed in the first zone.
+		OnRoadZoneSwitch(road_zone_initial);
+		Vector3 localPosition = palyer_car.transform.localPosition;
+		localPosition.z += playercar_intial_offset;
+		palyer_car.transform.localPosition = localPosition;
+		SessionManager.instance.OnRaceRestarted();
+	}
+
+	private void Update()
+	{
+		float deltaTime = Time.deltaTime;
+		float num = palyer_car.transform.position.z - last_player_pos;
+		if (!palyer_car.wrecked && !intro_mode)
+		{
+			st_leveltime += deltaTime;
+		}
+		road_tramplinBig_distance += num;
+		// A jump over 10 units in one frame is treated as a teleport and not counted;
+		// road_tramplinBig_distance above still takes it.
+		if (Mathf.Abs(num) > 10f)
+		{
+			num = 0f;
+		}
+		if (!intro_mode)
+		{
+			stats_distance += num;
+		}
+		flow_passed += num;
+		last_player_pos = palyer_car.transform.position.z;
+		if (!palyer_car.wrecked)
+		{
+			if (!suv_attackMode)
+			{
+				suv_strted = false;
+				if (!intro_mode)
+				{
+					trafficMap.TryGenTraffic();
+				}
+			}
+			else
+			{
+				if (!suv_strted)
+				{
+					suv_strted = true;
+					suv_startTime = Time.time;
+				}
+				if (roadManager.traffic_road_empty)
+				{
+					copcarManager.TryAddCop();
+				}
+				if (Time.time - suv_startTime > suv_timePeriod)
+				{
+					suv_attackMode = false;
+					suv_strted = false;
+				}
+			}
+			// More than suv_crach_limit wrecked traffic cars, for example 11 with the default 10,
+			// starts police mode.
+			if (suv_Wanted > suv_crach_limit)
+			{
+				suv_Wanted = 0;
+				suv_attackMode = true;
+				roadManager.OnPoliceMode();
+			}
+		}
+		if (!palyer_car.wrecked)
+		{
+			if (palyer_car.in_air)
+			{
+				stats_airTime_single += Time.deltaTime;
+				// The HUD shows 1$ per hundredth of a second in the air, for example 1.5 s gives
+				// +150$.
+				int num2 = Mathf.FloorToInt(stats_airTime_single * 100f);
+				palyer_car.NosFill(Time.deltaTime * 0.3f);
+				gfxManager.AddHudLable(2, 0, "+" + num2 + "$");
+			}
+			else if (stats_airTime_single > 0f)
+			{
+				stats_airTime += stats_airTime_single;
+				stats_airTime_single = 0f;
+			}
+		}
+		if (palyer_car.rigidbody.velocity.z < busted_minSpeed)
+		{
+			busted_lowspeedtime += Time.deltaTime;
+			// Slowness must last over 0.5 s before the busted meter starts rising.
+			if (busted_lowspeedtime > 0.5f)
+			{
+				// Speed busted_minSpeed gives 0 and standstill gives 1; the power curve keeps 0
+				// and 1 but lowers the middle, for example 0.5 gives about 0.69.
+				busted_gravity = Remap(palyer_car.rigidbody.velocity.z, busted_minSpeed, 0f, 0f, 1f, true);
+				busted_gravity = Mathf.Pow(busted_gravity + 1f, 1.3f) - 1f;
+			}
+		}
+		else
+		{
+			busted_lowspeedtime = 0f;
+			// Above the minimum speed the meter drains, reaching the full -0.7 rate at 70 or
+			// faster.
+			busted_gravity = Remap(palyer_car.rigidbody.velocity.z, 70f, busted_minSpeed, -0.7f, 0f, true);
+		}
+		busted_value += Time.deltaTime * busted_gravity * busted_factor;
+		busted_value = Mathf.Clamp01(busted_value);
+		// The meter is clamped, so this fires each frame it stays at 1.
+		if (busted_value == 1f)
+		{
+			palyer_car.OnBusted();
+		}
+	}
+
+	public void OnIntroDone()
+	{
+		intro_mode = false;
+	}
+
+	public void OnTrafficCarWrecked()
+	{
+		suv_Wanted++;
+	}
+
+	public void OnOvertake(float speed, int side, string tag)
+	{
+		if (!palyer_car.wrecked && !(speed < 20f))
+		{
+			stats_overtake_count++;
+			int num = 15;
+			gfxManager.AddHudLable(1, side, "+" + num + "$");
+			palyer_car.NosFill(0.05f);
+		}
+	}
+
+	public void OnDemolition(int side)
+	{
+		if (!palyer_car.wrecked)
+		{
+			palyer_car.NosFill(0.3f);
+			stats_destructions++;
+			int num = 50;
+			gfxManager.AddHudLable(1, side, "+" + num + "$");
+		}
+	}
+
+	public void OnRoadZoneSwitch(RoadZone new_roadzone)
+	{
+		new_roadzone.Ready();
+		palyer_car.car_cam.CamFollow();
+		road_zone_current = new_roadzone;
+		ClearObstacles();
+		if (!suv_attackMode && stats_distance > 80f)
+		{
+			PlaceObstacles();
+		}
+	}
+
+	private void ClearObstacles()
+	{
+		for (int i = 0; i < obstacle_road.Length; i++)
+		{
+			if (obstacle_road[i] != null)
+			{
+				obstacle_road[i].gameObject.SetActive(false);
+				// Cleared obstacles go back into the first empty pool slot; without a free slot
+				// the entry stays in obstacle_road.
+				for (int j = 0; j < obstacle_pool.Length; j++)
+				{
+					if (obstacle_pool[j] == null)
+					{
+						obstacle_pool[j] = obstacle_road[i];
+						obstacle_road[i] = null;
+						break;
+					}
+				}
+			}
+		}
+		roadManager.RoadObstaclesClear();
+	}
+
+	private void PlaceObstacles()
+	{
+		float z = road_zone_current.section_end.position.z;
+		float z2 = road_zone_current.section_begin.position.z;
+		// The first 84 units after section_begin are kept free; budget is usable length times
+		// density.
+		float num = z - (z2 + 84f);
+		float obstacles_density = road_zone_current.obstacles_density;
+		float num2 = num * obstacles_density;
+		float num3 = 0f;
+		float num4 = road_zone_current.section_begin.position.z + 84f;
+		float num5 = 0f;
+		int num6 = 0;
+		int num7 = 0;
+		bool flag = false;
+		while (num2 > 0f && !flag)
+		{
+			rObstacle rObstacle2 = Obstacle_from_pool(false);
+			if (rObstacle2 != null)
+			{
+				for (int i = 0; i < obstacle_road.Length; i++)
+				{
+					if (obstacle_road[i] == null)
+					{
+						obstacle_road[i] = rObstacle2;
+						break;
+					}
+				}
+				if (num7 == 0)
+				{
+					// The first obstacle sits 60 past the start, later ones 30 to 50 after the
+					// previous obstacle's end.
+					num5 = 60f;
+				}
+				else
+				{
+					num5 = Random.Range(30f, 50f);
+				}
+				float num8 = num4 + num3 + num5;
+				float num9 = rObstacle2.p1.position.z - rObstacle2.p0.position.z;
+				bool flag2 = true;
+				for (int j = 0; j < road_zone_current.noObstacle_p0.Length; j++)
+				{
+					float num10 = num8;
+					float num11 = num8 + num9;
+					float z3 = road_zone_current.noObstacle_p0[j].position.z;
+					float z4 = road_zone_current.noObstacle_p1[j].position.z;
+					// On overlap with a no-obstacle span the slot is skipped but the drawn
+					// obstacle is not returned to the pool; lane 3 is then marked as used.
+					if (z3 < num11 && z4 > num10)
+					{
+						num6 = 3;
+						num3 = num9;
+						num4 = num8;
+						num7++;
+						num2 -= num9;
+						flag2 = false;
+						break;
+					}
+				}
+				if (flag2)
+				{
+					if (num8 + num9 < road_zone_current.section_end.position.z)
+					{
+						int num12 = 0;
+						// Up to 10 draws avoid the previous and the reserved lane; after 10 misses
+						// the last draw is kept anyway.
+						for (int k = 0; k < 10; k++)
+						{
+							num12 = Random.Range(0, 4);
+							if (num12 != num6 && num12 != road_zone_current.reserved_line)
+							{
+								break;
+							}
+						}
+						num6 = num12;
+						num3 = num9;
+						num4 = num8;
+						num7++;
+						num2 -= num9;
+						Vector3 position = new Vector3(roadManager.road_lines[num12], 0f, num8);
+						rObstacle2.transform.position = position;
+						rObstacle2.Prepare();
+						rObstacle2.gameObject.SetActive(true);
+						roadManager.RoadObstaclesAdd(rObstacle2.p0.position.z, rObstacle2.p1.position.z, rObstacle2.safe_zone_wight, num12);
+					}
+					else
+					{
+						// Stops once an obstacle would pass section_end.
+						flag = true;
+					}
+				}
+			}
+			else
+			{
+				flag = true;
+			}
+		}
+	}
+
+	private rObstacle Obstacle_from_pool(bool tramplin_big)
+	{
+		int num = -1;
+		// The search starts at a random slot and wraps once, so every slot is checked; null is
+		// returned when none fits.
+		int num2 = Random.Range(0, obstacle_pool.Length);
+		rObstacle rObstacle2 = null;
+		for (int i = 0; i < obstacle_pool.Length; i++)
+		{
+			// Resets the base so num2 + i wraps to index 0.
+			if (num2 + i == obstacle_pool.Length)
+			{
+				num2 = -i;
+			}
+			if (obstacle_pool[num2 + i] != null && (!obstacle_pool[num2 + i].tramplin_big || !road_zone_current.tramplin_limit) && ((tramplin_big && obstacle_pool[num2 + i].tramplin_big) || !tramplin_big || road_zone_current.tramplin_limit))
+			{
+				num = num2 + i;
+				rObstacle2 = obstacle_pool[num];
+				obstacle_pool[num] = null;
+				break;
+			}
+		}
+		return rObstacle2;
+	}
+
+	public void OnButtonPause()
+	{
+		paused = true;
+		Time.timeScale = 0f;
+		gfxManager.OnGamePause(true);
+	}
+
+	public void OnButtonResume()
+	{
+		paused = false;
+		SessionManager.instance.AdsHideAll();
+		Time.timeScale = 1f;
+		gfxManager.OnGamePause(false);
+	}
+
+	public void OnButtonRetry()
+	{
+		SessionManager.instance.AdsHideAll();
+		gfxManager.ScreenRetryStart();
+	}
+
+	public void OnButtonExit()
+	{
+		SessionManager.instance.AdsHideAll();
+		gfxManager.ScreenHomeStart();
+	}
+
+	public void OnHomeScreen()
+	{
+		SessionManager.instance.AdsHideAll();
+		SessionManager.instance.AdsTryShow(false, true);
+		Time.timeScale = 1f;
+		Application.LoadLevel(1);
+	}
+
+	public void OnRetryScreen()
+	{
+		SessionManager.instance.AdsHideAll();
+		Application.LoadLevel(2);
+	}
+
+	public static float Remap(float value, float from1, float to1, float from2, float to2, bool calmp)
+	{
+		// Linear map; for example 55 from 70..40 onto -0.7..0 gives -0.35. Clamping assumes from2
+		// <= to2.
+		float num = (value - from1) / (to1 - from1) * (to2 - from2) + from2;
+		if (calmp)
+		{
+			num = Mathf.Clamp(num, from2, to2);
+		}
+		return num;
+	}
+}
