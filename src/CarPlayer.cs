@@ -55,7 +55,7 @@ public class CarPlayer : MonoBehaviour {
 
     public float nos_amount = 0; //0-1f
 
-    public CarDamage carDamage;
+    public tCar_Damage carDamage;
     public CarCamera car_cam;
     public CarControl ccontrol;
 
@@ -63,6 +63,7 @@ public class CarPlayer : MonoBehaviour {
 
 
     public float forward_value;
+    public float velocity_forward;
     private float sideways_value;
 
     private float steer_dumped = 0;
@@ -209,6 +210,7 @@ public class CarPlayer : MonoBehaviour {
     void FixedUpdate()
     {
         float time = Time.fixedDeltaTime;
+        velocity_forward = Vector3.Dot(rigidbody.velocity, transform.forward);
         
 
         Vector3 ai = (rigidbody.velocity - veloyty_last) / Time.fixedDeltaTime;

@@ -139,12 +139,10 @@ public class DragMouseOrbit : MonoBehaviour {
                     touchDelta =
                     prevDist.magnitude - curDist.magnitude;
 
-                    // The zoom offset ends up added twice, because the clamp line below adds
-                    // touchDelta*speed again.
                     distance_target = distance_target + touchDelta * speed;
 
 
-                    distance_target = Mathf.Clamp(distance_target + touchDelta * speed, distanceMin, distanceMax);
+                    distance_target = Mathf.Clamp(distance_target, distanceMin, distanceMax);
 
 
                 }

@@ -267,9 +267,7 @@ public class GfxManager : MonoBehaviour
         this.copcars_speed[0] = UnityEngine.Random.Range(18f, 20f);
         this.copcars_speed[1] = 23f;
         this.hud_trg_hud_bonus_L = this.playManager.palyer_car.hud_trg_hud_bonus_L;
-        // Both side targets come from hud_trg_hud_bonus_L, so side 1 and side 0 labels appear at
-        // the same anchor.
-        this.hud_trg_hud_bonus_R = this.playManager.palyer_car.hud_trg_hud_bonus_L;
+        this.hud_trg_hud_bonus_R = this.playManager.palyer_car.hud_trg_hud_bonus_R;
         this.hud_trg_hud_bonus_Center = this.playManager.palyer_car.hud_trg_hud_bonus_Center;
         this.track_danger = this.playManager.palyer_car.track_danger;
         this.track_music = this.playManager.palyer_car.track_music;
@@ -319,7 +317,7 @@ public class GfxManager : MonoBehaviour
                 // still being updated.
                 gameObject2.transform.localScale = gameObject2.transform.lossyScale * 1.3f;
                 component2.follow = true;
-                component2.target = this.hud_trg_hud_bonus_L;
+                component2.target = this.hud_trg_hud_bonus_Center;
                 gameObject2.SetActive(true);
                 this.hud_bonusCenter_lastUpdate = Time.time;
                 this.hud_bonusCenterInstance = component2;
@@ -667,17 +665,15 @@ public class GfxManager : MonoBehaviour
         this.st_overtakes_value.text = Mathf.FloorToInt((float)this.playManager.stats_overtake_count).ToString();
 
         this.st_jump_incomeTotal = Mathf.FloorToInt((float)this.playManager.stats_airTime * 100f);
-        // The float is floored to an int before the division, so the times 10 and divide by 10
-        // change nothing, and whole seconds are shown.
-        this.st_jump_value.text = Mathf.FloorToInt((float)this.playManager.stats_airTime * 10f / 10f).ToString() + " s.";
+        // Floored to one decimal, for example 12.79 s shows 12.7 s.
+        this.st_jump_value.text = (Mathf.FloorToInt((float)this.playManager.stats_airTime * 10f) / 10f).ToString() + " s.";
 
         this.st_demolitions_incomeTotal = Mathf.FloorToInt((float)this.playManager.stats_destructions * 50f);
         this.st_demolitions_value.text = Mathf.FloorToInt((float)this.playManager.stats_destructions).ToString();
         Debug.Log((float)this.playManager.stats_destructions * 50f);
 
-        // The amount passed to SessionManager is distance plus overtakes plus air time and leaves
-        // out demolitions, so it can be less than the total shown on screen.
-        int moneyIncome = Mathf.FloorToInt(this.st_distance_incomeTotal + this.st_overtakes_incomeTotal + ((float)this.playManager.stats_airTime * 100f));
+        // The amount passed to SessionManager is the total shown on screen, demolitions included.
+        int moneyIncome = Mathf.FloorToInt(this.st_distance_incomeTotal + this.st_overtakes_incomeTotal + ((float)this.playManager.stats_airTime * 100f)) + this.st_demolitions_incomeTotal;
         SessionManager.instance.RaceStatsCompleted(moneyIncome, Mathf.FloorToInt((float)this.playManager.stats_distance * 0.65f), this.playManager.stats_overtake_count, 0, this.playManager.stats_destructions, this.playManager.stats_airTime);
 
         for (int i = 0; i < this.gameplay_gui.Length; i++)
@@ -694,7 +690,7 @@ public class GfxManager : MonoBehaviour
         this.carPlayer.rigidbody.velocity = Vector3.zero;
         this.carPlayer.rigidbody.angularVelocity = Vector3.zero;
         this.carPlayer.GetComponent<CarSound>().enabled = false;
-        this.carPlayer.GetComponent<CarDamage>().enabled = false;
+        this.carPlayer.GetComponent<tCar_Damage>().enabled = false;
         this.carPlayer.audio_root.SetActive(false);
         this.carPlayer.fx_particles_root.SetActive(false);
         this.carPlayer.transform.position = this.vechicle_pos_show.position;

@@ -83,10 +83,9 @@ public class MenuIntro : MonoBehaviour
         this.st_overtakes_best.text = SessionManager.instance.best_overtakes.ToString();
         this.st_demolitions_total.text = SessionManager.instance.totals_demolitions.ToString();
         this.st_demolitions_best.text = SessionManager.instance.best_demolitions.ToString();
-        // The integer division by 10 truncates to whole seconds. For example, a jump time of 12.7
-        // gives 127 / 10 = 12.
-        this.st_jump_total.text = (Mathf.FloorToInt(SessionManager.instance.totals_JumpTime * 10f) / 10).ToString();
-        this.st_jump_best.text = (Mathf.FloorToInt(SessionManager.instance.best_JumpTime * 10f) / 10).ToString();
+        // Floored to one decimal. For example, a jump time of 12.79 gives 127 / 10 = 12.7.
+        this.st_jump_total.text = (Mathf.FloorToInt(SessionManager.instance.totals_JumpTime * 10f) / 10f).ToString();
+        this.st_jump_best.text = (Mathf.FloorToInt(SessionManager.instance.best_JumpTime * 10f) / 10f).ToString();
     }
 
     // Token: 0x06000699 RID: 1689 RVA: 0x00056373 File Offset: 0x00054773

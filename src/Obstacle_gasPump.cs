@@ -37,9 +37,8 @@ public class Obstacle_gasPump : MonoBehaviour
 	{
 		fx_explosion.SetActive(false);
 		impact = false;
-		// Range(0, 100) yields 0..99, so chance 100 always spawns and chance 0 still spawns about
-		// one time in 100.
-		if (Random.Range(0, 100) <= chance)
+		// Range(0, 100) yields 0..99, so chance 100 always spawns and chance 0 never does.
+		if (Random.Range(0, 100) < chance)
 		{
 			impact_countdown = 0.5f;
 			base.collider.enabled = true;

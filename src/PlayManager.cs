@@ -193,9 +193,27 @@ public class PlayManager : MonoBehaviour
 			if (!suv_attackMode)
 			{
 				suv_strted = false;
-				if (!intro_mode)
+				// Map traffic until flow_limit, then module_limit patterns; a switch waits distance_switch_relay.
+				if (!intro_mode && (trafficCurrentMode < 0 || stats_distance - distance_at_switch > distance_switch_relay))
 				{
-					trafficMap.TryGenTraffic();
+					if (trafficCurrentMode != 1)
+					{
+						trafficMap.TryGenTraffic();
+						if (flow_passed > flow_limit)
+						{
+							trafficCurrentMode = 1;
+							distance_at_switch = stats_distance;
+						}
+					}
+					else if (trafficModule.TryGenTraffic() && ++module_passed >= module_limit)
+					{
+						trafficCurrentMode = 0;
+						module_passed = 0;
+						flow_passed = 0f;
+						module_limit = Random.Range(module_min, module_max + 1);
+						flow_limit = Random.Range(flow_min, flow_max);
+						distance_at_switch = stats_distance;
+					}
 				}
 			}
 			else

@@ -14,6 +14,10 @@ public class RFC_Manager : TNBehaviour
 
 	public static int conn_times;
 
+	public string server_address = "203.0.113.10";
+
+	public int server_port = 5127;
+
 	private void Awake()
 	{
 		// A duplicate from a reloaded scene destroys itself so only the first instance lives.
@@ -31,7 +35,7 @@ public class RFC_Manager : TNBehaviour
 		if (!registered)
 		{
 			TNManager.playerName = Random.Range(0, 10000).ToString();
-			TNManager.Connect("203.0.113.10", 5127);
+			TNManager.Connect(server_address, server_port);
 		}
 	}
 

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TankSkidmark : MonoBehaviour {
 
-    public  CarForce    car_control;
+    public  CarPlayer   car_control;
             Skidmarks   m_skidmarks;
     public  Vector3     skid_offcet;
     public  Transform[] skid_pos = new Transform[2];

@@ -19,7 +19,7 @@ public class TrafficFlow : MonoBehaviour {
     private TFlow[] tFlow;
     
     public Transform    traffic_root;
-    public CarForce     car_player;
+    public CarPlayer    car_player;
     public float        min_speed=30;
     public Transform    trafficPoolRoot;
     public tCar[]       trafficPool;

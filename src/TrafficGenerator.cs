@@ -7,7 +7,7 @@ using UnityEngine;
 public class TrafficGenerator : MonoBehaviour {
     public Transform    traffic_root;
     private GameObject[] tcars = new GameObject[20];
-    public CarForce     car_player;
+    public CarPlayer    car_player;
     public tCar[]       tCarPack1;
     
     public float[]      rLine_c = new float[4];
@@ -129,20 +129,20 @@ public class TrafficGenerator : MonoBehaviour {
                 
                 tcar_trg_pos += car_offcet;
                 
-                // Every length uses the first prefab in tCarPack1, whatever prefab is picked.
-                if((tcar_trg_pos+tCarPack1[0].car_lenght)<zLinePos_max[road_lane]){
+                tCar tcar_pfb = tCarPack1[Random.Range(0,tCarPack1.Length)];
+                if((tcar_trg_pos+tcar_pfb.car_lenght)<zLinePos_max[road_lane]){
                     
-                    GameObject tcarObj = (GameObject) Instantiate((GameObject)tCarPack1[Random.Range(0,tCarPack1.Length)].gameObject,Vector3.zero,Quaternion.identity);
+                    GameObject tcarObj = (GameObject) Instantiate((GameObject)tcar_pfb.gameObject,Vector3.zero,Quaternion.identity);
                     
                     
                     tcarObj.transform.parent    = traffic_root;
-                    tcarObj.transform.localPosition = new Vector3(rLine_c[road_lane], 0, (tcar_trg_pos+(tCarPack1[0].car_lenght/2f)));
+                    tcarObj.transform.localPosition = new Vector3(rLine_c[road_lane], 0, (tcar_trg_pos+(tcar_pfb.car_lenght/2f)));
                     
                     // More than 20 cars in one wall exceeds tcars and throws.
                     tcars[tcar_num] = tcarObj;
                     tcar_num+=1;
                     
-                    tcar_trg_pos+=tCarPack1[0].car_lenght;
+                    tcar_trg_pos+=tcar_pfb.car_lenght;
                 }else{
                     tflow_max = true;
                 }

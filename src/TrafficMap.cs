@@ -7,7 +7,7 @@ public class TrafficMap : MonoBehaviour {
     public PlayManager  playManager;
     public TrafficModule trafficModule;
     public RoadManager  roadManager;
-    public CarForce     car_player;
+    public CarPlayer    car_player;
     
     public Texture2D    flow_map;
     public float        flow_map_scale;

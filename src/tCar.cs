@@ -16,7 +16,7 @@ public class tCar : MonoBehaviour {
 	public tCar_Damage tcarDamage;
 
 	public RoadManager road_manager;
-	public CarForce car_master;
+	public CarPlayer car_master;
 
 	public int current_line;
 
@@ -302,7 +302,7 @@ public class tCar : MonoBehaviour {
 		}
 
 		if(rigidbody.drag>1 || emergency_stop){
-			signal_stop_state=2;
+			signal_stop_state=1;
 		}else{
 			signal_stop_state=0;
 		}
@@ -510,7 +510,7 @@ public class tCar : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only state 1 lights the brake light; Update sets 2 or 0, and both fade it out and hide it.
+	/// Only state 1 lights the brake light; Update sets 1 while braking, and 0 fades it out and hides it.
 	/// </summary>
 	void SignalStop(int state){
 		Color _col=signal_stopBack.renderer.material.color;

@@ -131,6 +131,13 @@ public class tCar_Damage : MonoBehaviour
 		mesh.RecalculateBounds ();
 	}
 	
+	public void DeformHood(Vector3 point, Vector3 force) {
+		total_damage += force.magnitude;
+		for (int I = 0; I < DeformMeshes.Length; I++) {
+			DeformMesh (DeformMeshes[I].mesh, m_meshData[I].permaVerts, DeformMeshes[I].transform, point, force);
+		}
+	}
+	
 	private void ProcessImpacts() {
 		bool intervalEllapsed = 
 				(Time.time - m_lastImpactTime >= impactInterval);
@@ -311,4 +318,8 @@ public class tCar_Damage : MonoBehaviour
 				}
 		}
 
+}
+
+public class VertexData {
+	public Vector3[] permaVerts;
 }

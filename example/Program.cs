@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+// The host: dotnet run --project example -- [level] [seconds] [t:action ...] [--seed N] [--server host:port]
+static class Program
+{
+    static readonly Dictionary<UILabel, string> labels = new Dictionary<UILabel, string>();
+
+    static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        string level = Levels.Names[0], server = "127.0.0.1:5127";
+        float seconds = 30f;
+        var actions = new List<KeyValuePair<int, string[]>>();
+        int plain = 0;
+        for (int i = 0; i < args.Length; i++)
+        {
+            string a = args[i];
+            if (a == "--seed") UnityEngine.Random.seed = int.Parse(args[++i]);
+            else if (a == "--server") server = args[++i];
+            else if (a.Contains(":"))
+            {
+                string[] p = a.Split(new[] { ':' }, 3);
+                actions.Add(new KeyValuePair<int, string[]>((int)Math.Round(float.Parse(p[0]) * 50f), p));
+            }
+            else if (plain++ == 0) level = a;
+            else seconds = float.Parse(a);
+        }
+        int index;
+        if (!int.TryParse(level, out index)) index = Array.IndexOf(Levels.Names, level);
+        if (index < 0 || index >= Levels.Names.Length) { Console.WriteLine("unknown level " + level); return 1; }
+
+        PlayerPrefs.path = "example.prefs";
+        Engine.LevelLoaded += (i, name) => Console.WriteLine("[" + Clock() + "] level " + i + " " + name);
+        Levels.Register(server);
+        Engine.LoadLevel(index);
+        int frames = (int)Math.Round(seconds * 50f);
+        for (int f = 0; f < frames && !Application.quitRequested; f++)
+        {
+            foreach (var a in actions) if (a.Key == f) Do(a.Value);
+            Engine.Step();
+            if (Environment.GetEnvironmentVariable("DBG") != null && f > 1020 && f < 1600 && f % 10 == 0) Dbg();
+            if ((f + 1) % 50 == 0) { State((f + 1) / 50); Labels(); }
+        }
+        if (Application.quitRequested) Console.WriteLine("[" + Clock() + "] quit");
+        return 0;
+    }
+
+    static string Clock() { return (Engine.frameCount / 50f).ToString("0.00"); }
+
+    static void Do(string[] a)
+    {
+        Console.WriteLine("[" + Clock() + "] > " + a[1] + ":" + a[2]);
+        if (a[1] == "press" || a[1] == "release")
+        {
+            GameObject b = GameObject.Find("button_" + a[2]);
+            if (b != null) b.SendMessage("OnPress", a[1] == "press");
+            else Console.WriteLine("no button_" + a[2]);
+        }
+        else if (a[1] == "tilt") Input.acceleration = new Vector3(float.Parse(a[2]), 0, 0);
+        else if (a[1] == "click") Engine.SendToAll(a[2]);
+        else if (a[1] == "gui") GUI.Click(a[2]);
+        else Console.WriteLine("unknown action " + a[1]);
+    }
+
+    static int Count(UnityEngine.Object[] list)
+    {
+        int n = 0;
+        foreach (UnityEngine.Object o in list) if (o != null) n++;
+        return n;
+    }
+
+    static void State(int second)
+    {
+        string head = "[" + second.ToString().PadLeft(3) + "s] " + Application.loadedLevelName;
+        PlayManager pm = UnityEngine.Object.FindObjectOfType<PlayManager>();
+        if (pm != null && pm.palyer_car != null)
+        {
+            CarPlayer c = pm.palyer_car;
+            Console.WriteLine(head + string.Format(" t={0:0.0} dist={1:0} speed={2:0.0} x={3:0.00} cars={4} cops={5} overtakes={6}" +
+                " demolitions={7} air={8:0.0} nos={9:0.00} busted={10:0.00} zone={11} wrecked={12} intro={13}",
+                pm.st_leveltime, pm.stats_distance, c.rigidbody.velocity.z, c.transform.position.x, Count(pm.roadManager.trafficRoad),
+                Count(pm.roadManager.copcarRoad), pm.stats_overtake_count, pm.stats_destructions, pm.stats_airTime, c.nos_amount,
+                pm.busted_value, pm.road_zone_current != null ? pm.road_zone_current.name : "-", c.wrecked, pm.intro_mode));
+            return;
+        }
+        MenuShared menu = UnityEngine.Object.FindObjectOfType<MenuShared>();
+        Console.WriteLine(head + (menu != null ? " menu=" + menu.menuState + " fade=" + menu.fade_screen.sprite.alpha.ToString("0.00") : ""));
+    }
+
+    static void Dbg()
+    {
+        PlayManager pm = UnityEngine.Object.FindObjectOfType<PlayManager>();
+        var c = pm.palyer_car;
+        Console.WriteLine("P " + c.transform.position + " v " + c.rigidbody.velocity + " dmg " + c.damage_velox);
+        foreach (var t in pm.roadManager.trafficRoad) if (t != null && Mathf.Abs(t.transform.position.z - c.transform.position.z) < 12) Console.WriteLine("  car " + t.name + " " + t.transform.position + " v " + t.rigidbody.velocity + " len " + t.car_lenght + " es " + t.emergency_stop + " col " + t.colliders[0].enabled);
+        foreach (var o in pm.obstacle_road) if (o != null && Mathf.Abs(o.transform.position.z - c.transform.position.z) < 30) Console.WriteLine("  obst " + o.name + " " + o.transform.position);
+    }
+
+    static void Labels()
+    {
+        foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>())
+        {
+            string old;
+            if (labels.TryGetValue(l, out old) && old == l.text) continue;
+            labels[l] = l.text;
+            Console.WriteLine("       label " + l.name + " = \"" + l.text + "\"");
+        }
+    }
+}
