@@ -50,20 +50,22 @@ public static class Levels
 
     static Material Mat(string name, Color c) { var m = new Material(name); m.color = c; return m; }
 
-    static GameObject Art(string name, Transform parent, Vector3 pos, Vector3 size, Material mat = null)
+    // Blank art: a renderer with a plain material; with a small box mesh where tCar_Damage deforms it.
+    static GameObject Art(string name, Transform parent, Vector3 pos, Vector3 size, Material mat = null, bool mesh = false)
     {
         var g = Obj(name, parent, pos);
+        g.AddComponent<MeshRenderer>().sharedMaterial = mat ?? Mat(name, Color.gray);
+        if (!mesh) return g;
         var v = new Vector3[8];
         for (int i = 0; i < 8; i++)
             v[i] = Vector3.Scale(size, new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f));
-        var mesh = new Mesh();
-        mesh.name = name;
-        mesh.vertices = v;
-        mesh.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
-        mesh.RecalculateNormals();
-        mesh.RecalculateBounds();
-        g.AddComponent<MeshFilter>().sharedMesh = mesh;
-        g.AddComponent<MeshRenderer>().sharedMaterial = mat ?? Mat(name, Color.gray);
+        var m = new Mesh();
+        m.name = name;
+        m.vertices = v;
+        m.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+        m.RecalculateNormals();
+        m.RecalculateBounds();
+        g.AddComponent<MeshFilter>().sharedMesh = m;
         return g;
     }
 
@@ -277,7 +279,7 @@ public static class Levels
         weed.AddComponent<misc_move>().force = 5f;
         pm.fx_obstacle_explodeSmoke = Emitter("fx_obstacle_explodeSmoke", null, Vector3.zero);
 
-        // Obstacle pool: barriers, a road sign, exploding props, a gas pump, a repair power-up.
+        // Obstacle pool: barriers, a road sign, exploding props, a gas pump, a ramp, a repair power-up.
         var obst = Obj("Obstacles", world.transform);
         pm.obstacle_root = obst;
         for (int i = 0; i < 2; i++)
@@ -301,6 +303,10 @@ public static class Levels
         }
         var gp = Obstacle(obst.transform, "obstacle_gaspump", 2f, 5);
         gp.explosives = new[] { Pump(gp.transform, new Vector3(0, 0, 1f), pm) };
+        var ramp = Obstacle(obst.transform, "obstacle_ramp", 12f, 7);
+        ramp.tramplin_big = true;
+        for (int k = 0; k < 6; k++)
+            Box(Obj("ramp_step_" + k, ramp.transform, new Vector3(0, 0.15f * (k + 1), k * 2f + 1f), "road_plane"), Vector3.zero, new Vector3(3f, 0.3f * (k + 1), 2f));
         var rp = Obstacle(obst.transform, "obstacle_repair", 2f, 6);
         rp.powerup_repair = Obj("powerup_repair", rp.transform, new Vector3(0, 0, 1f));
         Box(rp.powerup_repair, new Vector3(0, 1f, 0), new Vector3(2.6f, 2f, 2f), true);
@@ -320,10 +326,10 @@ public static class Levels
             Traffic("tcar_" + i, rm.trafficPoolRoot, new Vector3(60, 0, i * 15), i % 5 == 4 ? 8f + (i % 3) : 4.4f + (i % 3) * 0.2f,
                 i % 5 == 4 ? 1.9f : 1.7f, pm, rm, carMats, sigMat, stopMat);
         rm.copcarPoolRoot = Obj("CopPool", traffic).transform;
-        for (int i = 0; i < 4; i++) Cop("cop_" + i, rm.copcarPoolRoot, new Vector3(-60, 0, i * 15), rm, za);
+        for (int i = 0; i < 4; i++) Cop("cop_" + i, rm.copcarPoolRoot, new Vector3(-60, 0, i * 15), rm);
         copman.roadManager = rm; copman.playManager = pm;
-        var introCops = new[] { Cop("intro_cop_0", traffic, new Vector3(-1.75f, 0, 45), null, null),
-            Cop("intro_cop_1", traffic, new Vector3(1.75f, 0, 35), null, null) };
+        var introCops = new[] { Cop("intro_cop_0", traffic, new Vector3(-1.75f, 0, 45), null),
+            Cop("intro_cop_1", traffic, new Vector3(1.75f, 0, 35), null) };
 
         var trig = new GameObject("trigger_overtake");
         trig.tag = "trigget_overtake";
@@ -432,7 +438,7 @@ public static class Levels
         var col = Box(g, new Vector3(0, 0.85f, 0), new Vector3(wid, 1.3f, len));
         var t = g.AddComponent<tCar>();
         var d = g.AddComponent<tCar_Damage>();
-        t.body_mesh = Art("body", g.transform, new Vector3(0, 0.85f, 0), new Vector3(wid, 1.3f, len)).transform;
+        t.body_mesh = Art("body", g.transform, new Vector3(0, 0.85f, 0), new Vector3(wid, 1.3f, len), null, true).transform;
         d.DeformMeshes = new[] { t.body_mesh.GetComponent<MeshFilter>() };
         t.signal_side_L = Art("signal_L", g.transform, new Vector3(-wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f);
         t.signal_side_R = Art("signal_R", g.transform, new Vector3(wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f);
@@ -445,7 +451,7 @@ public static class Levels
     }
 
     // A police car; with rm == null an intro cop: no wheels, no AI, no gravity (GfxManager sets its speed).
-    static GameObject Cop(string name, Transform parent, Vector3 pos, RoadManager rm, ZoneActivator za)
+    static GameObject Cop(string name, Transform parent, Vector3 pos, RoadManager rm)
     {
         var g = Obj(name, parent, pos);
         var rb = g.AddComponent<Rigidbody>();
@@ -527,9 +533,9 @@ public static class Levels
             cp.Wheels_Hp[i] = Off(Art("wheel_hp", cp.wh_collider[i].transform, Vector3.zero, new Vector3(0.3f, 0.7f, 0.7f)));
         }
         var body = cp.body_root = Obj("body", t).transform;
-        cp.body_mesh1 = Art("body_mesh1", body, new Vector3(0, 0.8f, 0), new Vector3(1.5f, 0.6f, 4.2f)).transform;
+        cp.body_mesh1 = Art("body_mesh1", body, new Vector3(0, 0.8f, 0), new Vector3(1.5f, 0.6f, 4.2f), null, true).transform;
         cp.body_mesh2 = Art("body_mesh2", body, new Vector3(0, 1.2f, -0.3f), new Vector3(1.4f, 0.4f, 2f)).transform;
-        cp.hood_mesh = Art("hood", body, new Vector3(0, 1.12f, 1.5f), new Vector3(1.4f, 0.1f, 1.2f)).transform;
+        cp.hood_mesh = Art("hood", body, new Vector3(0, 1.12f, 1.5f), new Vector3(1.4f, 0.1f, 1.2f), null, true).transform;
         cp.windshield_mesh = Art("windshield", body, new Vector3(0, 1.3f, 0.6f), new Vector3(1.3f, 0.5f, 0.1f)).transform;
         cp.hood_wreckedpos = Obj("hood_wreckedpos", body, new Vector3(0, 1.4f, 1.3f)).transform;
         cp.hood_wreckedpos.localEulerAngles = new Vector3(-30f, 0, 0);

@@ -41,7 +41,6 @@ static class Program
         {
             foreach (var a in actions) if (a.Key == f) Do(a.Value);
             Engine.Step();
-            if (Environment.GetEnvironmentVariable("DBG") != null && f > 1020 && f < 1600 && f % 10 == 0) Dbg();
             if ((f + 1) % 50 == 0) { State((f + 1) / 50); Labels(); }
         }
         if (Application.quitRequested) Console.WriteLine("[" + Clock() + "] quit");
@@ -80,23 +79,14 @@ static class Program
         {
             CarPlayer c = pm.palyer_car;
             Console.WriteLine(head + string.Format(" t={0:0.0} dist={1:0} speed={2:0.0} x={3:0.00} cars={4} cops={5} overtakes={6}" +
-                " demolitions={7} air={8:0.0} nos={9:0.00} busted={10:0.00} zone={11} wrecked={12} intro={13}",
+                " demolitions={7} air={8:0.0} nos={9:0.00} busted={10:0.00} zone={11} shift={14:0} wrecked={12} intro={13}",
                 pm.st_leveltime, pm.stats_distance, c.rigidbody.velocity.z, c.transform.position.x, Count(pm.roadManager.trafficRoad),
                 Count(pm.roadManager.copcarRoad), pm.stats_overtake_count, pm.stats_destructions, pm.stats_airTime, c.nos_amount,
-                pm.busted_value, pm.road_zone_current != null ? pm.road_zone_current.name : "-", c.wrecked, pm.intro_mode));
+                pm.busted_value, pm.road_zone_current != null ? pm.road_zone_current.name : "-", c.wrecked, pm.intro_mode, pm.trfficRoot.position.z));
             return;
         }
         MenuShared menu = UnityEngine.Object.FindObjectOfType<MenuShared>();
         Console.WriteLine(head + (menu != null ? " menu=" + menu.menuState + " fade=" + menu.fade_screen.sprite.alpha.ToString("0.00") : ""));
-    }
-
-    static void Dbg()
-    {
-        PlayManager pm = UnityEngine.Object.FindObjectOfType<PlayManager>();
-        var c = pm.palyer_car;
-        Console.WriteLine("P " + c.transform.position + " v " + c.rigidbody.velocity + " dmg " + c.damage_velox);
-        foreach (var t in pm.roadManager.trafficRoad) if (t != null && Mathf.Abs(t.transform.position.z - c.transform.position.z) < 12) Console.WriteLine("  car " + t.name + " " + t.transform.position + " v " + t.rigidbody.velocity + " len " + t.car_lenght + " es " + t.emergency_stop + " col " + t.colliders[0].enabled);
-        foreach (var o in pm.obstacle_road) if (o != null && Mathf.Abs(o.transform.position.z - c.transform.position.z) < 30) Console.WriteLine("  obst " + o.name + " " + o.transform.position);
     }
 
     static void Labels()

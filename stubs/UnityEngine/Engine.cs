@@ -19,6 +19,8 @@ namespace UnityEngine
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         public static int frameCount;
+        // Exceptions thrown by scripts: logged and counted, the loop goes on (as in Unity).
+        public static int errors;
         public static event Action<int, string> LevelLoaded;
 
         public static void RegisterLevel(int index, string name, Action build) { levels[index] = new KeyValuePair<string, Action>(name, build); }
@@ -92,6 +94,7 @@ namespace UnityEngine
             pendingLevel = -1;
             fixedAcc = 0;
             frameCount = 0;
+            errors = 0;
             Time.now = 0;
             Time.timeScale = 1f;
             Time.deltaTime = 0.02f;
@@ -107,6 +110,7 @@ namespace UnityEngine
 
         public static void MakePrefab(GameObject g)
         {
+            version++;
             g.transform.root.gameObject.prefab = true;
             SyncTree(g);
         }
@@ -127,11 +131,19 @@ namespace UnityEngine
                 if (c.go.live && !c.destroyed) Invoke(c, method, args);
         }
 
+        // Bumped on every change that can alter which components are live; lists are cached per
+        // type until then (callers only read them).
+        internal static int version;
+        static Dictionary<Type, KeyValuePair<int, object>> live = new Dictionary<Type, KeyValuePair<int, object>>();
+
         internal static List<T> ActiveComponents<T>()
         {
+            KeyValuePair<int, object> e;
+            if (live.TryGetValue(typeof(T), out e) && e.Key == version) return (List<T>)e.Value;
             var r = new List<T>();
             foreach (Component c in components)
                 if (c is T && !c.destroyed && c.go.live) r.Add((T)(object)c);
+            live[typeof(T)] = new KeyValuePair<int, object>(version, r);
             return r;
         }
 
@@ -174,8 +186,8 @@ namespace UnityEngine
                     a[i] = i < args.Length ? args[i] : null;
             }
             try { m.Invoke(c, a); }
-            catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
-            catch (Exception e) { Debug.LogError(m.Name + " on " + c + ": " + e.Message); }
+            catch (TargetInvocationException e) { errors++; Debug.LogError(e.InnerException); }
+            catch (Exception e) { errors++; Debug.LogError(m.Name + " on " + c + ": " + e.Message); }
             return true;
         }
 
@@ -239,6 +251,7 @@ namespace UnityEngine
 
         internal static void DestroyNow(Object o)
         {
+            version++;
             if ((object)o == null || o.destroyed || o is Transform) return;
             if (!(o is GameObject || o is Component)) { o.destroyed = true; return; }
             var g = o as GameObject;

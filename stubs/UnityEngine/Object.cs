@@ -209,12 +209,14 @@ namespace UnityEngine
         {
             if (active == value) return;
             active = value;
+            Engine.version++;
             Engine.SyncTree(this);
         }
 
         internal Component AddInternal(Type t)
         {
             var c = (Component)Activator.CreateInstance(t, true);
+            Engine.version++;
             c.go = this;
             c.msgs = Engine.LoopMethods(t);
             comps.Add(c);

@@ -42,6 +42,7 @@ namespace UnityEngine
             Quaternion rot = rotation;
             if (par != null) par.kids.Remove(this);
             par = p;
+            Engine.version++;
             if (p != null) p.kids.Add(this);
             if (worldPositionStays)
             {
