@@ -41,6 +41,8 @@ static class Program
         {
             foreach (var a in actions) if (a.Key == f) Do(a.Value);
             Engine.Step();
+            // Menus run in real time, so RFC_Manager's exchange with the server has the wall time it has in the game.
+            if (Application.loadedLevel < 2) System.Threading.Thread.Sleep(20);
             if ((f + 1) % 50 == 0) { State((f + 1) / 50); Labels(); }
         }
         if (Application.quitRequested) Console.WriteLine("[" + Clock() + "] quit");
