@@ -73,7 +73,7 @@ public class SessionManager : MonoBehaviour
 		best_JumpTime = PlayerPrefs.GetFloat("best_JumpTime");
 	}
 
-	public void Save()
+	private void Save()
 	{
 		PlayerPrefs.SetInt("money", money);
 		PlayerPrefs.SetInt("stat_gamestarts", stat_gamestarts);
