@@ -183,7 +183,7 @@ public static class Levels
     static void MenuGarage()
     {
         Session();
-        Menu(UiRoot());
+        var shared = Menu(UiRoot());
         var show = new GameObject("car_show");
         Art("body", show.transform, new Vector3(0, 0.8f, 0), new Vector3(1.8f, 1f, 4.4f));
         var cam = new GameObject("GarageCamera");
@@ -197,6 +197,9 @@ public static class Levels
         orbit.distanceMin = 3f;
         orbit.distanceMax = 10f;
         orbit.home_pos = cam.transform.position;
+        var garage = shared.gameObject.AddComponent<MenuGarage>();
+        garage.fade_screen = shared.fade_screen;
+        garage.orbit = orbit;
     }
 
     // ---- level 2 ----

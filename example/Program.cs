@@ -80,7 +80,7 @@ static class Program
         if (pm != null && pm.palyer_car != null)
         {
             CarPlayer c = pm.palyer_car;
-            Console.WriteLine(head + string.Format(" t={0:0.0} dist={1:0} speed={2:0.0} x={3:0.00} cars={4} cops={5} overtakes={6}" +
+            Console.WriteLine(head + " car=" + pm.carId + string.Format(" t={0:0.0} dist={1:0} speed={2:0.0} x={3:0.00} cars={4} cops={5} overtakes={6}" +
                 " demolitions={7} air={8:0.0} nos={9:0.00} busted={10:0.00} zone={11} shift={14:0} wrecked={12} intro={13}",
                 pm.st_leveltime, pm.stats_distance, c.rigidbody.velocity.z, c.transform.position.x, Count(pm.roadManager.trafficRoad),
                 Count(pm.roadManager.copcarRoad), pm.stats_overtake_count, pm.stats_destructions, pm.stats_airTime, c.nos_amount,

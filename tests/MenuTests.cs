@@ -115,7 +115,7 @@ public class MenuTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J4 (and issue 8 item 7): the garage fades in; a drag orbits with inertia; a pinch zooms once; CamHome resets; StartRace and GoBack load.
+    [Fact] // J4 (and issue 8 item 7): the garage fades in; a drag orbits with inertia; a pinch zooms once; Car picks the next car from the home view; Race and Back load, a second press ignored.
     public void Garage()
     {
         Game.Load(1);
@@ -140,22 +140,26 @@ public class MenuTests
         Pinch(10f, 1);
         Assert.Equal(4f, cam.position.magnitude, 2);
 
-        orbit.CamHome(orbit.home_pos, Quaternion.Euler(15f, 0f, 0f));
+        Engine.SendToAll("OnButtonCar");
         Engine.Step();
         Assert.True(Quaternion.Angle(cam.rotation, Quaternion.Euler(15f, 0f, 0f)) < 0.01f);
+        Assert.Equal(1, SessionManager.instance.playerCar_id);
 
-        menu.menuState = MenuShared.MenuState.StartRace;
-        menu.fade_screen.Fade(false, 2f);
+        Engine.SendToAll("OnButtonRace");
+        Engine.SendToAll("OnButtonBack");
         var label = menu.load_lable;
         Assert.True(Game.RunUntil(() => Application.loadedLevelName == "higtway_nevada", 1f));
         Assert.True(label.activeSelf);
+        Assert.Equal("player_car_1(Clone)", Game.Find<PlayManager>("_System").palyer_car.name);
         Assert.Equal(0, Engine.errors);
 
         Game.Load(1);
-        menu = Game.Find<MenuShared>("Menu");
         Engine.Step();
-        menu.menuState = MenuShared.MenuState.GoBack;
-        menu.fade_screen.Fade(false, 2f);
+        Engine.SendToAll("OnButtonCar");
+        Engine.SendToAll("OnButtonCar");
+        Assert.Equal(0, SessionManager.instance.playerCar_id);
+        Engine.SendToAll("OnButtonBack");
+        Engine.SendToAll("OnButtonRace");
         Assert.True(Game.RunUntil(() => Application.loadedLevelName == "menu_intro", 1f));
         Assert.Equal(0, Engine.errors);
     }
