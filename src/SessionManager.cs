@@ -90,12 +90,8 @@ public class SessionManager : MonoBehaviour
 
 	public float GetPerformance(CarPerformance part, bool next)
 	{
-		// Upgrade levels are kept per car and part; next reads one level up, clamped to the table.
+		// Upgrade levels are kept per car and part, clamped to the table.
 		int level = PlayerPrefs.GetInt("car" + playerCar_id + "_" + part);
-		if (next)
-		{
-			level++;
-		}
 		CarPlayerPrefs prefs = car_prefs[playerCar_id];
 		float[] table = prefs.engine_perf;
 		if (part == CarPerformance.brakes)

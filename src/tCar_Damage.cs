@@ -132,7 +132,6 @@ public class tCar_Damage : MonoBehaviour
 	}
 	
 	public void DeformHood(Vector3 point, Vector3 force) {
-		total_damage += force.magnitude;
 		for (int I = 0; I < DeformMeshes.Length; I++) {
 			DeformMesh (DeformMeshes[I].mesh, m_meshData[I].permaVerts, DeformMeshes[I].transform, point, force);
 		}

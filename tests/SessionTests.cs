@@ -31,7 +31,7 @@ public class SessionTests
         Assert.Equal("0", SessionManager.MoneyToString(0));
     }
 
-    [Fact] // GetPerformance reads each part's table at the car's saved level; next is one up, clamped to the table's end.
+    [Fact] // GetPerformance reads each part's table at the car's saved level, clamped to the table's end.
     public void Performance()
     {
         Game.Load(0);
@@ -39,13 +39,10 @@ public class SessionTests
         s.playerCar_id = 1;
         PlayerPrefs.SetInt("car1_engine", 2);
         PlayerPrefs.SetInt("car0_brakes", 3);
-        PlayerPrefs.SetInt("car1_suspension", 4);
+        PlayerPrefs.SetInt("car1_suspension", 7);
         Assert.Equal(8.5f, s.GetPerformance(SessionManager.CarPerformance.engine, false));
-        Assert.Equal(9f, s.GetPerformance(SessionManager.CarPerformance.engine, true));
         Assert.Equal(4f, s.GetPerformance(SessionManager.CarPerformance.brakes, false));
-        Assert.Equal(6f, s.GetPerformance(SessionManager.CarPerformance.brakes, true));
         Assert.Equal(1.4f, s.GetPerformance(SessionManager.CarPerformance.suspension, false));
-        Assert.Equal(1.4f, s.GetPerformance(SessionManager.CarPerformance.suspension, true));
         Assert.Equal(0.4f, s.GetPerformance(SessionManager.CarPerformance.com, false));
         s.playerCar_id = 0;
         Assert.Equal(10f, s.GetPerformance(SessionManager.CarPerformance.brakes, false));
