@@ -651,6 +651,9 @@ public static class Levels
         lab.AddComponent<UI_SpawnAtPos>().lable = lab.AddComponent<UILabel>();
         Engine.MakePrefab(lab);
         gfx.hud_bonusLable = lab;
+
+        // In pixels, as NGUI's UIRoot: the HUD scripts round local positions to whole units.
+        ui.localScale = Vector3.one * (2f / Screen.height);
     }
 
     static UI_FollowOnScreen Flare(string name, Transform hud, string target)

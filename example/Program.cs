@@ -7,6 +7,7 @@ using UnityEngine;
 static class Program
 {
     static readonly Dictionary<UILabel, string> labels = new Dictionary<UILabel, string>();
+    static readonly HashSet<UI_SpawnAtPos> bonuses = new HashSet<UI_SpawnAtPos>();
 
     static int Main(string[] args)
     {
@@ -41,6 +42,7 @@ static class Program
         {
             foreach (var a in actions) if (a.Key == f) Do(a.Value);
             Engine.Step();
+            Bonuses();
             // Menus run in real time, so RFC_Manager's exchange with the server has the wall time it has in the game.
             if (Application.loadedLevel < 2) System.Threading.Thread.Sleep(20);
             if ((f + 1) % 50 == 0) { State((f + 1) / 50); Labels(); }
@@ -85,10 +87,28 @@ static class Program
                 pm.st_leveltime, pm.stats_distance, c.rigidbody.velocity.z, c.transform.position.x, Count(pm.roadManager.trafficRoad),
                 Count(pm.roadManager.copcarRoad), pm.stats_overtake_count, pm.stats_destructions, pm.stats_airTime, c.nos_amount,
                 pm.busted_value, pm.road_zone_current != null ? pm.road_zone_current.name : "-", c.wrecked, pm.intro_mode, pm.trfficRoot.position.z));
+            foreach (UI_FollowOnScreen f in UnityEngine.Object.FindObjectsOfType<UI_FollowOnScreen>())
+                if (f.uiCamera != null) Console.WriteLine("       " + f.name + " " + OnScreen(f.transform, f.uiCamera, f.target, f.gameCamera));
             return;
         }
         MenuShared menu = UnityEngine.Object.FindObjectOfType<MenuShared>();
         Console.WriteLine(head + (menu != null ? " menu=" + menu.menuState + " fade=" + menu.fade_screen.sprite.alpha.ToString("0.00") : ""));
+    }
+
+    // Where a HUD element and its world target show, in screen pixels.
+    static string OnScreen(Transform ui, Camera uiCam, Transform target, Camera cam)
+    {
+        Vector3 a = uiCam.WorldToViewportPoint(ui.position), b = cam.WorldToViewportPoint(target.position);
+        var d = new Vector2((a.x - b.x) * Screen.width, (a.y - b.y) * Screen.height);
+        return string.Format("at {0:0},{1:0} px, {2:0} px from {3}", a.x * Screen.width, a.y * Screen.height, d.magnitude, target.name);
+    }
+
+    // Each bonus label once, the frame its Start has placed it.
+    static void Bonuses()
+    {
+        foreach (UI_SpawnAtPos s in UnityEngine.Object.FindObjectsOfType<UI_SpawnAtPos>())
+            if (s.uiCamera != null && bonuses.Add(s))
+                Console.WriteLine("[" + Clock() + "] bonus \"" + s.text + "\" " + OnScreen(s.transform, s.uiCamera, s.target, s.gameCamera));
     }
 
     static void Labels()
