@@ -316,7 +316,7 @@ public static class Levels
         rm.playManeger = pm;
         rm.road_lines = (float[])Lanes.Clone();
         rm.avtivation_hor_offcet = 0f;
-        rm.traffic_hor_up_offcet = 20f;
+        rm.traffic_hor_up_offcet = 80f; // past the longest pattern: a zigzag box 45 + 5 + up to 20 beyond the horizon
         rm.traffic_hor_down_offcet = -115f;
         var carMats = new[] { Mat("traffic_red", Color.red), Mat("traffic_white", Color.white), Mat("traffic_green", Color.green) };
         var sigMat = Mat("signal_side", Color.yellow);

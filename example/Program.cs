@@ -8,6 +8,7 @@ static class Program
 {
     static readonly Dictionary<UILabel, string> labels = new Dictionary<UILabel, string>();
     static readonly HashSet<UI_SpawnAtPos> bonuses = new HashSet<UI_SpawnAtPos>();
+    static tCar[] road = new tCar[0];
 
     static int Main(string[] args)
     {
@@ -43,6 +44,7 @@ static class Program
             foreach (var a in actions) if (a.Key == f) Do(a.Value);
             Engine.Step();
             Bonuses();
+            Patterns();
             // Menus run in real time, so RFC_Manager's exchange with the server has the wall time it has in the game.
             if (Application.loadedLevel < 2) System.Threading.Thread.Sleep(20);
             if ((f + 1) % 50 == 0) { State((f + 1) / 50); Labels(); }
@@ -109,6 +111,23 @@ static class Program
         foreach (UI_SpawnAtPos s in UnityEngine.Object.FindObjectsOfType<UI_SpawnAtPos>())
             if (s.uiCamera != null && bonuses.Add(s))
                 Console.WriteLine("[" + Clock() + "] bonus \"" + s.text + "\" " + OnScreen(s.transform, s.uiCamera, s.target, s.gameCamera));
+    }
+
+    // Each traffic pattern the frame it is placed, with its cars still on the road at the frame's end.
+    static void Patterns()
+    {
+        PlayManager pm = UnityEngine.Object.FindObjectOfType<PlayManager>();
+        if (pm == null || pm.trafficModule.t_pattern == null) return;
+        foreach (TrafficPattern p in pm.trafficModule.t_pattern)
+            if (p.last_time == Time.time)
+            {
+                var cars = new List<string>();
+                foreach (tCar c in pm.roadManager.trafficRoad)
+                    if (c != null && Array.IndexOf(road, c) < 0)
+                        cars.Add("lane " + c.current_line + " +" + (c.transform.position.z - pm.palyer_car.transform.position.z).ToString("0"));
+                Console.WriteLine("[" + Clock() + "] " + p.name + ": " + cars.Count + " of its " + p.t_box.Length + " cars on the road " + string.Join(", ", cars));
+            }
+        road = (tCar[])pm.roadManager.trafficRoad.Clone();
     }
 
     static void Labels()
