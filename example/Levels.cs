@@ -440,13 +440,15 @@ public static class Levels
         var d = g.AddComponent<tCar_Damage>();
         t.body_mesh = Art("body", g.transform, new Vector3(0, 0.85f, 0), new Vector3(wid, 1.3f, len), null, true).transform;
         d.DeformMeshes = new[] { t.body_mesh.GetComponent<MeshFilter>() };
-        t.signal_side_L = Art("signal_L", g.transform, new Vector3(-wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f);
-        t.signal_side_R = Art("signal_R", g.transform, new Vector3(wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f);
+        // Indicators start off: tCar switches them on to signal (it never turns off ones it did not use).
+        t.signal_side_L = Off(Art("signal_L", g.transform, new Vector3(-wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f));
+        t.signal_side_R = Off(Art("signal_R", g.transform, new Vector3(wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f));
         t.signal_stopBack = Art("stop_light", g.transform, new Vector3(0, 0.8f, -len / 2f), new Vector3(wid, 0.2f, 0.1f));
         t.playManager = pm; t.road_manager = rm; t.tcarDamage = d; t.colliders = new Collider[] { col };
         t.body_mat = mats; t.signal_side_mat = sig; t.signal_stop_matInstance = stop;
         t.car_lenght = len; t.car_wight = wid;
         t.force_forward = 1000f; t.force_reloc = 500f;
+        t.signal_side_fade = 10f;
         return t;
     }
 

@@ -9,6 +9,7 @@ static class Program
     static readonly Dictionary<UILabel, string> labels = new Dictionary<UILabel, string>();
     static readonly HashSet<UI_SpawnAtPos> bonuses = new HashSet<UI_SpawnAtPos>();
     static tCar[] road = new tCar[0];
+    static readonly Dictionary<tCar, Lit> lights = new Dictionary<tCar, Lit>();
 
     static int Main(string[] args)
     {
@@ -45,6 +46,7 @@ static class Program
             Engine.Step();
             Bonuses();
             Patterns();
+            if (Application.loadedLevel == 2) Lights(false);
             // Menus run in real time, so RFC_Manager's exchange with the server has the wall time it has in the game.
             if (Application.loadedLevel < 2) System.Threading.Thread.Sleep(20);
             if ((f + 1) % 50 == 0) { State((f + 1) / 50); Labels(); }
@@ -89,12 +91,48 @@ static class Program
                 pm.st_leveltime, pm.stats_distance, c.rigidbody.velocity.z, c.transform.position.x, Count(pm.roadManager.trafficRoad),
                 Count(pm.roadManager.copcarRoad), pm.stats_overtake_count, pm.stats_destructions, pm.stats_airTime, c.nos_amount,
                 pm.busted_value, pm.road_zone_current != null ? pm.road_zone_current.name : "-", c.wrecked, pm.intro_mode, pm.trfficRoot.position.z));
+            Lights(true);
             foreach (UI_FollowOnScreen f in UnityEngine.Object.FindObjectsOfType<UI_FollowOnScreen>())
                 if (f.uiCamera != null) Console.WriteLine("       " + f.name + " " + OnScreen(f.transform, f.uiCamera, f.target, f.gameCamera));
             return;
         }
         MenuShared menu = UnityEngine.Object.FindObjectOfType<MenuShared>();
         Console.WriteLine(head + (menu != null ? " menu=" + menu.menuState + " fade=" + menu.fade_screen.sprite.alpha.ToString("0.00") : ""));
+    }
+
+    // Traffic cars' indicators and brake lights that show: each frame the range of their alpha is
+    // kept; each second it is printed (lowest-highest) and begun again.
+    static void Lights(bool print)
+    {
+        foreach (tCar t in UnityEngine.Object.FindObjectsOfType<tCar>())
+        {
+            bool l = t.signal_side_L.activeSelf, r = t.signal_side_R.activeSelf;
+            float stop = t.signal_stopBack.renderer.sharedMaterial.color.a;
+            if (!l && !r && !(t.signal_stopBack.activeSelf && stop >= 0.01f)) continue;
+            Lit k;
+            if (!lights.TryGetValue(t, out k)) lights[t] = k = new Lit();
+            if (l || r) k.Add(l && r ? "hazard" : l ? "left" : "right", t.signal_side_L.renderer.sharedMaterial.color.a, 0);
+            if (t.signal_stopBack.activeSelf && stop >= 0.01f) k.Add("stop", stop, 2);
+        }
+        if (!print) return;
+        var lit = new List<string>();
+        foreach (var k in lights) if (k.Value.ToString() != "") lit.Add(k.Key.name + k.Value);
+        if (lit.Count > 0) Console.WriteLine("       lights " + string.Join(", ", lit));
+        lights.Clear();
+    }
+
+    class Lit
+    {
+        string side;
+        bool stop;
+        readonly float[] a = { 1f, 0f, 1f, 0f };
+        public void Add(string kind, float alpha, int i)
+        {
+            if (i == 0) side = kind; else stop = true;
+            a[i] = Math.Min(a[i], alpha); a[i + 1] = Math.Max(a[i + 1], alpha);
+        }
+        static string Range(float lo, float hi) { return lo.ToString("0.00") + (hi - lo >= 0.005f ? "-" + hi.ToString("0.00") : ""); }
+        public override string ToString() { return (a[1] >= 0.01f ? " " + side + " " + Range(a[0], a[1]) : "") + (stop ? " stop " + Range(a[2], a[3]) : ""); }
     }
 
     // Where a HUD element and its world target show, in screen pixels.
