@@ -10,6 +10,9 @@ static class Program
     static readonly HashSet<UI_SpawnAtPos> bonuses = new HashSet<UI_SpawnAtPos>();
     static tCar[] road = new tCar[0];
     static readonly Dictionary<tCar, Lit> lights = new Dictionary<tCar, Lit>();
+    // Fingers on the screen (where the actions put them) and where the device last reported them.
+    static readonly SortedDictionary<int, Vector2> fingers = new SortedDictionary<int, Vector2>();
+    static readonly Dictionary<int, Vector2> reported = new Dictionary<int, Vector2>();
 
     static int Main(string[] args)
     {
@@ -43,6 +46,7 @@ static class Program
         for (int f = 0; f < frames && !Application.quitRequested; f++)
         {
             foreach (var a in actions) if (a.Key == f) Do(a.Value);
+            Touches();
             Engine.Step();
             Bonuses();
             Patterns();
@@ -66,10 +70,36 @@ static class Program
             if (b != null) b.SendMessage("OnPress", a[1] == "press");
             else Console.WriteLine("no button_" + a[2]);
         }
+        else if (a[1] == "touch")
+        {
+            string[] p = a[2].Split('@', ',');
+            fingers[int.Parse(p[0])] = new Vector2(float.Parse(p[1]), float.Parse(p[2]));
+        }
+        else if (a[1] == "lift") fingers.Remove(int.Parse(a[2]));
         else if (a[1] == "tilt") Input.acceleration = new Vector3(float.Parse(a[2]), 0, 0);
         else if (a[1] == "click") Engine.SendToAll(a[2]);
         else if (a[1] == "gui") GUI.Click(a[2]);
         else Console.WriteLine("unknown action " + a[1]);
+    }
+
+    // This frame's touches, as a device gives them: a finger put down Began, then Moved by its
+    // deltaPosition since the last frame or Stationary; a lifted one Ended, once.
+    static void Touches()
+    {
+        var touches = new List<Touch>();
+        foreach (var f in fingers)
+        {
+            Vector2 last;
+            bool down = reported.TryGetValue(f.Key, out last);
+            Vector2 d = down ? f.Value - last : Vector2.zero;
+            touches.Add(new Touch { fingerId = f.Key, position = f.Value, deltaPosition = d,
+                phase = !down ? TouchPhase.Began : d != Vector2.zero ? TouchPhase.Moved : TouchPhase.Stationary });
+        }
+        foreach (var r in reported)
+            if (!fingers.ContainsKey(r.Key)) touches.Add(new Touch { fingerId = r.Key, position = r.Value, phase = TouchPhase.Ended });
+        reported.Clear();
+        foreach (var f in fingers) reported[f.Key] = f.Value;
+        Input.SetTouches(touches.ToArray());
     }
 
     static int Count(UnityEngine.Object[] list)
@@ -97,7 +127,10 @@ static class Program
             return;
         }
         MenuShared menu = UnityEngine.Object.FindObjectOfType<MenuShared>();
-        Console.WriteLine(head + (menu != null ? " menu=" + menu.menuState + " fade=" + menu.fade_screen.sprite.alpha.ToString("0.00") : ""));
+        DragMouseOrbit orbit = UnityEngine.Object.FindObjectOfType<DragMouseOrbit>();
+        Console.WriteLine(head + (menu != null ? " menu=" + menu.menuState + " fade=" + menu.fade_screen.sprite.alpha.ToString("0.00") : "") +
+            (orbit != null ? string.Format(" cam yaw={0:0.0} pitch={1:0.0} dist={2:0.00}", Mathf.DeltaAngle(0f, orbit.cam_dummy.eulerAngles.y),
+                Mathf.DeltaAngle(0f, orbit.cam_dummy.eulerAngles.x), (orbit.cam_dummy.position - orbit.target.position).magnitude) : ""));
     }
 
     // Traffic cars' indicators and brake lights that show: each frame the range of their alpha is
