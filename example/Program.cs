@@ -63,7 +63,7 @@ static class Program
 
     static void Do(string[] a)
     {
-        Console.WriteLine("[" + Clock() + "] > " + a[1] + ":" + a[2]);
+        Console.WriteLine("[" + Clock() + "] > " + string.Join(":", a, 1, a.Length - 1));
         if (a[1] == "press" || a[1] == "release")
         {
             GameObject b = GameObject.Find("button_" + a[2]);
@@ -76,10 +76,23 @@ static class Program
             fingers[int.Parse(p[0])] = new Vector2(float.Parse(p[1]), float.Parse(p[2]));
         }
         else if (a[1] == "lift") fingers.Remove(int.Parse(a[2]));
+        else if (a[1] == "gizmos") DrawGizmos();
         else if (a[1] == "tilt") Input.acceleration = new Vector3(float.Parse(a[2]), 0, 0);
         else if (a[1] == "click") Engine.SendToAll(a[2]);
         else if (a[1] == "gui") GUI.Click(a[2]);
         else Console.WriteLine("unknown action " + a[1]);
+    }
+
+    // The editor's gizmo pass over the loaded level: each shape drawn (a line from centre to size).
+    static void DrawGizmos()
+    {
+        Gizmos.Clear();
+        Engine.DrawGizmos();
+        foreach (Gizmos.Shape g in Gizmos.drawn)
+            Console.WriteLine("       gizmo " + g.kind + (g.kind == "Line" ? " from " + g.center + " to " + g.size : " at " + g.center +
+                (g.kind == "Icon" ? " " + g.name : " size " + g.size)) + " colour " + g.color);
+        Console.WriteLine("       gizmos: " + Gizmos.drawn.Count + " shapes");
+        Gizmos.Clear();
     }
 
     // This frame's touches, as a device gives them: a finger put down Began, then Moved by its
