@@ -233,6 +233,9 @@ public static class Levels
         var camGo = new GameObject("RaceCamera");
         camGo.tag = "MainCamera";
         camGo.transform.position = new Vector3(0, 3, -7);
+        // In the traffic root's frame, with the car it follows: TrafficFlow measures its horizon from the
+        // camera's localPosition and places its cars (under the root, at its origin) by localPosition.
+        camGo.transform.parent = traffic;
         camGo.AddComponent<Camera>().cullingMask = 1;
         pm.carCamera = camGo.AddComponent<CarCamera>();
 
@@ -347,7 +350,7 @@ public static class Levels
         Pattern(tmod.t_pattern_root.transform, "pattern_zigzag", rm, new[] { 0, 0, 1, 15, 2, 30, 3, 45 }, -1);
         Pattern(tmod.t_pattern_root.transform, "pattern_trucks", rm, new[] { 1, 0, 3, 10, 2, 25 }, 0);
 
-        // Other traffic generators (J22), inactive: set car_player to the race's car, then activate.
+        // Other traffic generators (J22), inactive: OtherTraffic switches one on.
         var flow = Off(Obj("TrafficFlow", traffic)).AddComponent<TrafficFlow>();
         flow.traffic_root = traffic; flow.rLine_c = (float[])Lanes.Clone();
         flow.tcar_offcet_min = 10f; flow.tcar_offcet_max = 25f;
@@ -368,6 +371,24 @@ public static class Levels
         pm.carPlayer_prfb = new[] { PlayerCar(0, za), PlayerCar(1, za) };
 
         Hud(pm, gfx, camGo.GetComponent<Camera>(), world, introCops);
+    }
+
+    // J22, once the race is built: hands TrafficFlow ("flow", lane queues) or TrafficGenerator ("walls",
+    // car walls) the car PlayManager created and switches it on.
+    public static MonoBehaviour OtherTraffic(string kind)
+    {
+        var pm = GameObject.Find("_System").GetComponent<PlayManager>();
+        if (kind == "flow")
+        {
+            var flow = pm.trfficRoot.Find("TrafficFlow").GetComponent<TrafficFlow>();
+            flow.car_player = pm.palyer_car;
+            flow.gameObject.SetActive(true);
+            return flow;
+        }
+        var gen = pm.transform.Find("TrafficGenerator").GetComponent<TrafficGenerator>();
+        gen.car_player = pm.palyer_car;
+        gen.gameObject.SetActive(true);
+        return gen;
     }
 
     static GameObject Trigger(string name, Transform parent, Vector3 pos, float width, string tag)

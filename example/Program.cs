@@ -6,6 +6,7 @@ using UnityEngine;
 // The host: dotnet run --project example -- [level] [seconds] [t:action ...] [--seed N] [--server host:port]
 static class Program
 {
+    static string traffic;
     static readonly Dictionary<UILabel, string> labels = new Dictionary<UILabel, string>();
     static readonly HashSet<UI_SpawnAtPos> bonuses = new HashSet<UI_SpawnAtPos>();
     static tCar[] road = new tCar[0];
@@ -26,6 +27,7 @@ static class Program
             string a = args[i];
             if (a == "--seed") UnityEngine.Random.seed = int.Parse(args[++i]);
             else if (a == "--server") server = args[++i];
+            else if (a == "--traffic") traffic = args[++i];
             else if (a.Contains(":"))
             {
                 string[] p = a.Split(new[] { ':' }, 3);
@@ -37,9 +39,11 @@ static class Program
         int index;
         if (!int.TryParse(level, out index)) index = Array.IndexOf(Levels.Names, level);
         if (index < 0 || index >= Levels.Names.Length) { Console.WriteLine("unknown level " + level); return 1; }
+        if (traffic != null && traffic != "flow" && traffic != "walls") { Console.WriteLine("unknown traffic " + traffic); return 1; }
 
         PlayerPrefs.path = "example.prefs";
         Engine.LevelLoaded += (i, name) => Console.WriteLine("[" + Clock() + "] level " + i + " " + name);
+        Engine.LevelLoaded += (i, name) => { if (i == 2 && traffic != null) Levels.OtherTraffic(traffic); };
         Levels.Register(server);
         Engine.LoadLevel(index);
         int frames = (int)Math.Round(seconds * 50f);
@@ -135,6 +139,7 @@ static class Program
                 Count(pm.roadManager.copcarRoad), pm.stats_overtake_count, pm.stats_destructions, pm.stats_airTime, c.nos_amount,
                 pm.busted_value, pm.road_zone_current != null ? pm.road_zone_current.name : "-", c.wrecked, pm.intro_mode, pm.trfficRoot.position.z));
             Lights(true);
+            if (traffic != null) Others(pm);
             foreach (UI_FollowOnScreen f in UnityEngine.Object.FindObjectsOfType<UI_FollowOnScreen>())
                 if (f.uiCamera != null) Console.WriteLine("       " + f.name + " " + OnScreen(f.transform, f.uiCamera, f.target, f.gameCamera));
             return;
@@ -179,6 +184,24 @@ static class Program
         }
         static string Range(float lo, float hi) { return lo.ToString("0.00") + (hi - lo >= 0.005f ? "-" + hi.ToString("0.00") : ""); }
         public override string ToString() { return (a[1] >= 0.01f ? " " + side + " " + Range(a[0], a[1]) : "") + (stop ? " stop " + Range(a[2], a[3]) : ""); }
+    }
+
+    // The cars of the generator --traffic switched on (those not RoadManager's): per lane, and how far from the player.
+    static void Others(PlayManager pm)
+    {
+        var lanes = new int[4];
+        float lo = float.MaxValue, hi = float.MinValue, z = pm.palyer_car.transform.position.z;
+        foreach (tCar t in UnityEngine.Object.FindObjectsOfType<tCar>())
+        {
+            if (Array.IndexOf(pm.roadManager.trafficRoad, t) >= 0) continue;
+            int k = 0;
+            for (int i = 1; i < 4; i++) if (Math.Abs(t.transform.position.x - Levels.Lanes[i]) < Math.Abs(t.transform.position.x - Levels.Lanes[k])) k = i;
+            lanes[k]++;
+            lo = Math.Min(lo, t.transform.position.z - z); hi = Math.Max(hi, t.transform.position.z - z);
+        }
+        int n = lanes[0] + lanes[1] + lanes[2] + lanes[3];
+        Console.WriteLine("       " + traffic + ": " + n + " cars (lanes " + string.Join(" ", lanes) + ")" +
+            (n > 0 ? string.Format(", {0:+0;-0} to {1:+0;-0} from the player", lo, hi) : ""));
     }
 
     // Where a HUD element and its world target show, in screen pixels.

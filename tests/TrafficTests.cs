@@ -326,13 +326,11 @@ public class TrafficTests
     public void OtherGenerators()
     {
         var pm = Calm();
-        var flow = pm.trfficRoot.Find("TrafficFlow").GetComponent<TrafficFlow>();
-        var gen = pm.transform.Find("TrafficGenerator").GetComponent<TrafficGenerator>();
-        flow.car_player = gen.car_player = pm.palyer_car;
+        var flow = (TrafficFlow)Levels.OtherTraffic("flow");
+        var gen = (TrafficGenerator)Levels.OtherTraffic("walls");
+        Assert.True(flow.car_player == pm.palyer_car && gen.car_player == pm.palyer_car);
         flow.min_speed = gen.tWall_genMinSeed = 20f;
         gen.tWall_int_min = gen.tWall_int_max = 20f;
-        flow.gameObject.SetActive(true);
-        gen.gameObject.SetActive(true);
         float hor = pm.carCamera.transform.position.z + flow.horison_end_offcet;
         Engine.Step();
         var cars = flow.trafficPoolRoot.GetComponentsInChildren<tCar>();
