@@ -146,7 +146,9 @@ static class Program
         }
         MenuShared menu = UnityEngine.Object.FindObjectOfType<MenuShared>();
         DragMouseOrbit orbit = UnityEngine.Object.FindObjectOfType<DragMouseOrbit>();
+        SessionManager s = SessionManager.instance;
         Console.WriteLine(head + (menu != null ? " menu=" + menu.menuState + " fade=" + menu.fade_screen.sprite.alpha.ToString("0.00") : "") +
+            (s != null ? string.Format(" ads interval={0} forced={1} banner={2}", s.ads_interestials_interval, s.ads_interestials_interval_forced, s.ads_banner_enabled) : "") +
             (orbit != null ? string.Format(" cam yaw={0:0.0} pitch={1:0.0} dist={2:0.00}", Mathf.DeltaAngle(0f, orbit.cam_dummy.eulerAngles.y),
                 Mathf.DeltaAngle(0f, orbit.cam_dummy.eulerAngles.x), (orbit.cam_dummy.position - orbit.target.position).magnitude) : ""));
     }
