@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
-// The host: dotnet run --project example -- [level] [seconds] [t:action ...] [--seed N] [--server host:port]
+// The host: dotnet run --project example -- [level] [seconds] [t:action ...] [--seed N] [--server host:port] [--traffic flow|walls]
 static class Program
 {
     static string traffic;
@@ -234,7 +234,8 @@ static class Program
                 foreach (tCar c in pm.roadManager.trafficRoad)
                     if (c != null && Array.IndexOf(road, c) < 0)
                         cars.Add("lane " + c.current_line + " +" + (c.transform.position.z - pm.palyer_car.transform.position.z).ToString("0"));
-                Console.WriteLine("[" + Clock() + "] " + p.name + ": " + cars.Count + " of its " + p.t_box.Length + " cars on the road " + string.Join(", ", cars));
+                Console.WriteLine("[" + Clock() + "] " + p.name + ": " + cars.Count + " of its " + p.t_box.Length + " cars on the road" +
+                    (cars.Count > 0 ? ": " + string.Join(", ", cars) : ""));
             }
         road = (tCar[])pm.roadManager.trafficRoad.Clone();
     }
