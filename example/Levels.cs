@@ -236,6 +236,9 @@ public static class Levels
         var camGo = new GameObject("RaceCamera");
         camGo.tag = "MainCamera";
         camGo.transform.position = new Vector3(0, 3, -7);
+        // In the traffic root's frame, with the car it follows: TrafficFlow measures its horizon from the
+        // camera's localPosition and places its cars (under the root, at its origin) by localPosition.
+        camGo.transform.parent = traffic;
         camGo.AddComponent<Camera>().cullingMask = 1;
         pm.carCamera = camGo.AddComponent<CarCamera>();
 
@@ -319,7 +322,7 @@ public static class Levels
         rm.playManeger = pm;
         rm.road_lines = (float[])Lanes.Clone();
         rm.avtivation_hor_offcet = 0f;
-        rm.traffic_hor_up_offcet = 20f;
+        rm.traffic_hor_up_offcet = 80f; // past the longest pattern: a zigzag box 45 + 5 + up to 20 beyond the horizon
         rm.traffic_hor_down_offcet = -115f;
         var carMats = new[] { Mat("traffic_red", Color.red), Mat("traffic_white", Color.white), Mat("traffic_green", Color.green) };
         var sigMat = Mat("signal_side", Color.yellow);
@@ -350,7 +353,7 @@ public static class Levels
         Pattern(tmod.t_pattern_root.transform, "pattern_zigzag", rm, new[] { 0, 0, 1, 15, 2, 30, 3, 45 }, -1);
         Pattern(tmod.t_pattern_root.transform, "pattern_trucks", rm, new[] { 1, 0, 3, 10, 2, 25 }, 0);
 
-        // Other traffic generators (J22), inactive: set car_player to the race's car, then activate.
+        // Other traffic generators (J22), inactive: OtherTraffic switches one on.
         var flow = Off(Obj("TrafficFlow", traffic)).AddComponent<TrafficFlow>();
         flow.traffic_root = traffic; flow.rLine_c = (float[])Lanes.Clone();
         flow.tcar_offcet_min = 10f; flow.tcar_offcet_max = 25f;
@@ -371,6 +374,24 @@ public static class Levels
         pm.carPlayer_prfb = new[] { PlayerCar(0, za), PlayerCar(1, za) };
 
         Hud(pm, gfx, camGo.GetComponent<Camera>(), world, introCops);
+    }
+
+    // J22, once the race is built: hands TrafficFlow ("flow", lane queues) or TrafficGenerator ("walls",
+    // car walls) the car PlayManager created and switches it on.
+    public static MonoBehaviour OtherTraffic(string kind)
+    {
+        var pm = GameObject.Find("_System").GetComponent<PlayManager>();
+        if (kind == "flow")
+        {
+            var flow = pm.trfficRoot.Find("TrafficFlow").GetComponent<TrafficFlow>();
+            flow.car_player = pm.palyer_car;
+            flow.gameObject.SetActive(true);
+            return flow;
+        }
+        var gen = pm.transform.Find("TrafficGenerator").GetComponent<TrafficGenerator>();
+        gen.car_player = pm.palyer_car;
+        gen.gameObject.SetActive(true);
+        return gen;
     }
 
     static GameObject Trigger(string name, Transform parent, Vector3 pos, float width, string tag)
@@ -443,13 +464,15 @@ public static class Levels
         var d = g.AddComponent<tCar_Damage>();
         t.body_mesh = Art("body", g.transform, new Vector3(0, 0.85f, 0), new Vector3(wid, 1.3f, len), null, true).transform;
         d.DeformMeshes = new[] { t.body_mesh.GetComponent<MeshFilter>() };
-        t.signal_side_L = Art("signal_L", g.transform, new Vector3(-wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f);
-        t.signal_side_R = Art("signal_R", g.transform, new Vector3(wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f);
+        // Indicators start off: tCar switches them on to signal (it never turns off ones it did not use).
+        t.signal_side_L = Off(Art("signal_L", g.transform, new Vector3(-wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f));
+        t.signal_side_R = Off(Art("signal_R", g.transform, new Vector3(wid / 2f, 0.8f, len / 2f), Vector3.one * 0.2f));
         t.signal_stopBack = Art("stop_light", g.transform, new Vector3(0, 0.8f, -len / 2f), new Vector3(wid, 0.2f, 0.1f));
         t.playManager = pm; t.road_manager = rm; t.tcarDamage = d; t.colliders = new Collider[] { col };
         t.body_mat = mats; t.signal_side_mat = sig; t.signal_stop_matInstance = stop;
         t.car_lenght = len; t.car_wight = wid;
         t.force_forward = 1000f; t.force_reloc = 500f;
+        t.signal_side_fade = 10f;
         return t;
     }
 
@@ -654,6 +677,9 @@ public static class Levels
         lab.AddComponent<UI_SpawnAtPos>().lable = lab.AddComponent<UILabel>();
         Engine.MakePrefab(lab);
         gfx.hud_bonusLable = lab;
+
+        // In pixels, as NGUI's UIRoot: the HUD scripts round local positions to whole units.
+        ui.localScale = Vector3.one * (2f / Screen.height);
     }
 
     static UI_FollowOnScreen Flare(string name, Transform hud, string target)
