@@ -497,12 +497,14 @@ public class PlayManager : MonoBehaviour
 	public void OnButtonRetry()
 	{
 		SessionManager.instance.AdsHideAll();
+		Time.timeScale = 1f;
 		gfxManager.ScreenRetryStart();
 	}
 
 	public void OnButtonExit()
 	{
 		SessionManager.instance.AdsHideAll();
+		Time.timeScale = 1f;
 		gfxManager.ScreenHomeStart();
 	}
 

@@ -303,7 +303,7 @@ public class RaceTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J18: pause stops the race, resume goes on, retry reloads the race, exit loads the garage and shows the forced ad.
+    [Fact] // J18: pause stops the race, resume goes on; from the pause screen retry reloads the race and exit loads the garage and shows the forced ad.
     public void PauseRetryExit()
     {
         PlayManager pm = Intro();
@@ -323,6 +323,7 @@ public class RaceTests
         Assert.False(gfx.ui_root_pauseScreen.activeSelf);
         Assert.True(gfx.ui_root_guiMain.activeSelf);
 
+        Engine.SendToAll("OnButtonPause");
         Engine.SendToAll("OnButtonRetry");
         Assert.True(Game.RunUntil(() => pm == null, 1f));
         Engine.Step();
@@ -332,6 +333,7 @@ public class RaceTests
         Assert.Equal(2, SessionManager.instance.stat_gamestarts);
 
         SessionManager.instance.ads_interestials_interval_forced = 0f;
+        Engine.SendToAll("OnButtonPause");
         Engine.SendToAll("OnButtonExit");
         Assert.True(Game.RunUntil(() => Application.loadedLevel == 1, 1f));
         Assert.Equal("menu_garage", Application.loadedLevelName);
