@@ -100,17 +100,16 @@ public class RoadManager : MonoBehaviour {
 						}
 					}
 				}
-			}
 
 
-			// hit holds the last, farthest probe, so only that probe decides occupancy and solid
-			// tiles.
-			if (hit.transform != null) {
-				if (hit.transform.tag == "car") {
-					road_debug [i] = hit.transform.GetComponent<tCar> ();
-				} else {
-					if (hit.transform.tag == "obstacle_solid") {
-						tile_solid = true;
+				// Each probe marks its lane occupied by a car, or a solid tile.
+				if (hit.transform != null) {
+					if (hit.transform.tag == "car") {
+						road_debug [i] = hit.transform.GetComponent<tCar> ();
+					} else {
+						if (hit.transform.tag == "obstacle_solid") {
+							tile_solid = true;
+						}
 					}
 				}
 			}

@@ -465,14 +465,14 @@ public class TrafficTests
         }
     }
 
-    [Fact] // RoadManager frees one lane when cars block all four at its probe line, none when three are blocked
+    [Fact] // RoadManager frees one lane when cars block all four inside its probe span (short of the last probe), none when three are blocked
     public void RoadManagerFreesALane()
     {
         var rm = Calm().roadManager;
-        for (int i = 0; i < 3; i++) Put(rm, i, -15f, 25f);
+        for (int i = 0; i < 3; i++) Put(rm, i, -25f, 25f);
         Engine.Step();
         Assert.Equal(3, rm.trafficRoad.Count(c => c != null));
-        Put(rm, 3, -15f, 25f);
+        Put(rm, 3, -25f, 25f);
         Engine.Step();
         Assert.Equal(3, rm.trafficRoad.Count(c => c != null));
         Assert.Equal(17, rm.trafficPool.Count(c => c != null));
