@@ -396,7 +396,7 @@ public class tCar : MonoBehaviour {
 			float _tustCoeff	=	Remap(Mathf.Abs(_reloc_offcet),0,5,0.1f,0.5f);
 			_tustCoeff			=	Remap(speed_forward,4,16,_tustCoeff/2f,_tustCoeff);
 
-			if(speed_sideways<speed_sideways_trg)
+			if(Mathf.Abs(speed_sideways)<speed_sideways_trg)
 			{
 				rigidbody.AddForce(_reloc_force*force_reloc*_tustCoeff*ddd,ForceMode.Acceleration);
 			}

@@ -29,7 +29,7 @@ public class TrafficTests
 
     static int Lane(float x) { return System.Array.FindIndex(Levels.Lanes, l => Mathf.Abs(l - x) < 0.05f); }
 
-    [Fact] // J9: a car holds its speed, changes lane with its indicator, steers around an obstacle; a car closing in brakes with brake lights
+    [Fact] // J9: a car holds its speed, changes lane with its indicator, steers around an obstacle (sideways speed capped leftwards too); a car closing in brakes with brake lights
     public void TrafficCarDrives()
     {
         var rm = Calm().roadManager;
@@ -46,6 +46,9 @@ public class TrafficTests
         rm.RoadObstaclesAdd(z + 15f, z + 20f, 20f, 3);
         Engine.Run(1f);
         Assert.True(a.relocating && a.signal_side_L.activeSelf && a.rigidbody.velocity.x < 0f);
+        float vx = 0f;
+        Assert.True(Game.RunUntil(() => { vx = Mathf.Min(vx, a.rigidbody.velocity.x); return !a.relocating; }, 5f));
+        Assert.InRange(vx, -1.1f, -0.9f);
         Assert.Equal(0, Engine.errors);
     }
 
