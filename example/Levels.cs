@@ -619,7 +619,7 @@ public static class Levels
         Off(gfx.basted_root.gameObject);
         gfx.fadetop_sprite = Sprite("fadetop", hud, Color.white);
         gfx.fadedonw_sprite = Sprite("fadedown", hud, Color.white);
-        gfx.fadetop_color = new[] { Color.white, new Color(0.8f, 0.6f, 0.4f), new Color(0.6f, 0.7f, 1f) };
+        gfx.fadetop_color = new[] { Color.white, new Color(1f, 0.7f, 0.4f), new Color(0.6f, 0.7f, 1f) };
         gfx.fadedonw_color = new[] { Color.white, new Color(0.8f, 0.6f, 0.4f), new Color(0.5f, 0.6f, 0.8f) };
         gfx.fx_stoplight_flares = new[] { Flare("flare_stop_L", hud, "stoplight_pos_L"), Flare("flare_stop_R", hud, "stoplight_pos_R") };
         gfx.fx_nos_flares = new[] { Flare("flare_nos_L", hud, "nos_pos_L"), Flare("flare_nos_R", hud, "nos_pos_R") };

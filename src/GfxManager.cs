@@ -363,9 +363,8 @@ public class GfxManager : MonoBehaviour
             Color a = this.fadetop_sprite.color;
             a = Color.Lerp(a, this.fadetop_color[this.fadetop_target], Time.deltaTime * this.fadetop_dump);
             this.fadetop_sprite.color = a;
-            // Only the red channel is checked. The lerp is also considered finished when green and
-            // blue still differ.
-            if (Mathf.Abs(a.r - this.fadetop_color[this.fadetop_target].r) < 0.01f)
+            // The fade ends when red, green and blue are each within 0.01 of the preset.
+            if (Mathf.Abs(a.r - this.fadetop_color[this.fadetop_target].r) < 0.01f && Mathf.Abs(a.g - this.fadetop_color[this.fadetop_target].g) < 0.01f && Mathf.Abs(a.b - this.fadetop_color[this.fadetop_target].b) < 0.01f)
             {
                 this.fadetop_active = false;
             }

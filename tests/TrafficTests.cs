@@ -267,7 +267,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J19: trigger_fade fades the sun to its preset and back, trigger_fadetop fades the top sprite, trigger_campath sets the camera's dolly offset
+    [Fact] // J19: trigger_fade fades the sun to its preset and back, trigger_fadetop fades the top sprite until every channel reaches its preset, trigger_campath sets the camera's dolly offset
     public void ColourTriggers()
     {
         var pm = Calm();
@@ -278,10 +278,6 @@ public class TrafficTests
         Assert.True(sun.color != pm.global_color_preset[0] && sun.color != pm.global_color_preset[1]);
         Engine.Run(0.3f);
         Assert.Equal(pm.global_color_preset[1], sun.color);
-        Move(pm, 0f, 196f);
-        Engine.Run(1f);
-        Color top = gfx.fadetop_sprite.color, trg = gfx.fadetop_color[1];
-        Assert.True(Mathf.Abs(top.g - trg.g) < 0.2f && Mathf.Abs(top.b - trg.b) < 0.3f);
         Move(pm, 3f, 290f);
         Engine.Step();
         Assert.Equal(10f, pm.carCamera.offset_x);
@@ -290,6 +286,10 @@ public class TrafficTests
         Move(pm, 0f, 396f);
         Engine.Run(0.5f);
         Assert.Equal(pm.global_color_preset[0], sun.color);
+        Move(pm, 0f, 196f);
+        Engine.Run(5f);
+        Color top = gfx.fadetop_sprite.color, trg = gfx.fadetop_color[1];
+        Assert.True(Mathf.Abs(top.r - trg.r) < 0.01f && Mathf.Abs(top.g - trg.g) < 0.01f && Mathf.Abs(top.b - trg.b) < 0.01f);
         Assert.Equal(0, Engine.errors);
     }
 
