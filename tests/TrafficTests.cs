@@ -29,7 +29,7 @@ public class TrafficTests
 
     static int Lane(float x) { return System.Array.FindIndex(Levels.Lanes, l => Mathf.Abs(l - x) < 0.05f); }
 
-    [Fact] // J9: a car holds its speed, changes lane with its indicator, steers around an obstacle; a car closing in brakes with brake lights
+    [Fact] // J9: a car holds its speed, changes lane with its indicator, steers around an obstacle (sideways speed capped leftwards too); a car closing in brakes with brake lights
     public void TrafficCarDrives()
     {
         var rm = Calm().roadManager;
@@ -46,6 +46,9 @@ public class TrafficTests
         rm.RoadObstaclesAdd(z + 15f, z + 20f, 20f, 3);
         Engine.Run(1f);
         Assert.True(a.relocating && a.signal_side_L.activeSelf && a.rigidbody.velocity.x < 0f);
+        float vx = 0f;
+        Assert.True(Game.RunUntil(() => { vx = Mathf.Min(vx, a.rigidbody.velocity.x); return !a.relocating; }, 5f));
+        Assert.InRange(vx, -1.1f, -0.9f);
         Assert.Equal(0, Engine.errors);
     }
 
@@ -264,7 +267,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J19: trigger_fade fades the sun to its preset and back, trigger_fadetop fades the top sprite, trigger_campath sets the camera's dolly offset
+    [Fact] // J19: trigger_fade fades the sun to its preset and back, trigger_fadetop fades the top sprite until every channel reaches its preset, trigger_campath sets the camera's dolly offset
     public void ColourTriggers()
     {
         var pm = Calm();
@@ -275,10 +278,6 @@ public class TrafficTests
         Assert.True(sun.color != pm.global_color_preset[0] && sun.color != pm.global_color_preset[1]);
         Engine.Run(0.3f);
         Assert.Equal(pm.global_color_preset[1], sun.color);
-        Move(pm, 0f, 196f);
-        Engine.Run(1f);
-        Color top = gfx.fadetop_sprite.color, trg = gfx.fadetop_color[1];
-        Assert.True(Mathf.Abs(top.g - trg.g) < 0.2f && Mathf.Abs(top.b - trg.b) < 0.3f);
         Move(pm, 3f, 290f);
         Engine.Step();
         Assert.Equal(10f, pm.carCamera.offset_x);
@@ -287,6 +286,10 @@ public class TrafficTests
         Move(pm, 0f, 396f);
         Engine.Run(0.5f);
         Assert.Equal(pm.global_color_preset[0], sun.color);
+        Move(pm, 0f, 196f);
+        Engine.Run(5f);
+        Color top = gfx.fadetop_sprite.color, trg = gfx.fadetop_color[1];
+        Assert.True(Mathf.Abs(top.r - trg.r) < 0.01f && Mathf.Abs(top.g - trg.g) < 0.01f && Mathf.Abs(top.b - trg.b) < 0.01f);
         Assert.Equal(0, Engine.errors);
     }
 
@@ -463,14 +466,14 @@ public class TrafficTests
         }
     }
 
-    [Fact] // RoadManager frees one lane when cars block all four at its probe line, none when three are blocked
+    [Fact] // RoadManager frees one lane when cars block all four inside its probe span (short of the last probe), none when three are blocked
     public void RoadManagerFreesALane()
     {
         var rm = Calm().roadManager;
-        for (int i = 0; i < 3; i++) Put(rm, i, -15f, 25f);
+        for (int i = 0; i < 3; i++) Put(rm, i, -25f, 25f);
         Engine.Step();
         Assert.Equal(3, rm.trafficRoad.Count(c => c != null));
-        Put(rm, 3, -15f, 25f);
+        Put(rm, 3, -25f, 25f);
         Engine.Step();
         Assert.Equal(3, rm.trafficRoad.Count(c => c != null));
         Assert.Equal(17, rm.trafficPool.Count(c => c != null));
