@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace TNet
 {
-	public enum Target { All, Others, Host }
+	public enum Target { All }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public class RFCAttribute : Attribute { }

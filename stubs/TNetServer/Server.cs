@@ -88,29 +88,28 @@ public class Server
 				break;
 			case "rfc":
 				string name = Str(f[1]);
-				int target = int.Parse(f[2].Substring(2), CultureInfo.InvariantCulture);
 				if (p.channel < 0) { Log("player " + p.id + " sent " + name + " outside a channel: dropped"); break; }
 				var rest = new string[f.Length - 3];
 				Array.Copy(f, 3, rest, 0, rest.Length);
 				Log("player " + p.id + " sent " + name + " to channel " + p.channel);
-				Channel(p, target, "rfc\t" + f[1] + (rest.Length > 0 ? "\t" + string.Join("\t", rest) : ""));
+				Channel(p, "rfc\t" + f[1] + (rest.Length > 0 ? "\t" + string.Join("\t", rest) : ""));
 				if (name == "SRV_TNK_register")
 				{
 					Log("register from player " + p.id + ": answering RxRegister");
-					Channel(p, 0, "rfc\ts:" + Convert.ToBase64String(Encoding.UTF8.GetBytes("RxRegister")) + "\ti:" + p.id +
+					Channel(p, "rfc\ts:" + Convert.ToBase64String(Encoding.UTF8.GetBytes("RxRegister")) + "\ti:" + p.id +
 						"\tf:" + F(interval) + "\tf:" + F(forced) + "\tf:" + F(banner));
 				}
 				break;
 		}
 	}
 
-	void Channel(Player from, int target, string line)
+	// Every RFC goes to all players in the sender's channel (the game sends only to Target.All).
+	void Channel(Player from, string line)
 	{
 		var to = new List<Player>();
 		lock (sync)
 			foreach (var q in players)
-				if (q.channel == from.channel && (target == 0 || q != from)) { to.Add(q); if (target == 2) break; }
-		if (target == 2 && to.Count == 0) to.Add(from);
+				if (q.channel == from.channel) to.Add(q);
 		foreach (var q in to) Write(q, line);
 	}
 

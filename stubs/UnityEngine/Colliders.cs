@@ -3,18 +3,13 @@ using System;
 
 namespace UnityEngine
 {
-    public class PhysicMaterial : Object
-    {
-        public PhysicMaterial() { }
-        public PhysicMaterial(string name) { this.name = name; }
-    }
+    public class PhysicMaterial : Object { }
 
     public class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
         public PhysicMaterial sharedMaterial;
-        public PhysicMaterial material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
@@ -106,7 +101,6 @@ namespace UnityEngine
 
         public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * (radius * 2f)); } }
 
-        public bool isGrounded { get { WheelHit h; return GetGroundHit(out h); } }
 
         public bool GetGroundHit(out WheelHit hit)
         {

@@ -284,7 +284,6 @@ namespace UnityEngine
         public static float deltaTime = 0.02f;
         public static float fixedDeltaTime { get { return 0.02f; } }
         public static float timeScale = 1f;
-        public static int frameCount { get { return Engine.frameCount; } }
     }
 
     public static class Application
@@ -292,7 +291,6 @@ namespace UnityEngine
         public static bool quitRequested;
         public static int loadedLevel = -1;
         public static string loadedLevelName = "";
-        public static bool isEditor { get { return false; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static void Quit() { quitRequested = true; }
         public static void LoadLevel(int index)

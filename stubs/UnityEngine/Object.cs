@@ -175,7 +175,6 @@ namespace UnityEngine
         internal bool active = true, keep, prefab;
         Transform tr;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -239,12 +238,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-        public T[] GetComponents<T>() where T : Component
-        {
-            var r = new List<T>();
-            foreach (Component c in comps) if (!c.destroyed && c is T) r.Add((T)c);
-            return r.ToArray();
-        }
         public T GetComponentInChildren<T>() where T : Component
         {
             T[] all = GetComponentsInChildren<T>();
@@ -269,7 +262,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             if (!activeInHierarchy) return;
@@ -293,9 +285,6 @@ namespace UnityEngine
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
     }
 
     public class Component : Object
@@ -310,25 +299,14 @@ namespace UnityEngine
         public string tag { get { return go.tag; } set { go.tag = value; } }
         public override string name { get { return go.name; } set { go.name = value; } }
 
-        public Component GetComponent(Type t) { return go.GetComponent(t); }
         public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-        public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            go.SendMessage(methodName, value, options);
-        }
 
         public Rigidbody rigidbody { get { return go.rigidbody; } }
         public Collider collider { get { return go.collider; } }
         public Renderer renderer { get { return go.renderer; } }
         public ParticleEmitter particleEmitter { get { return go.particleEmitter; } }
-        public AudioSource audio { get { return go.audio; } }
-        public Camera camera { get { return go.camera; } }
-        public Light light { get { return go.light; } }
     }
 
     public class Behaviour : Component

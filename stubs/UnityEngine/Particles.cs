@@ -20,12 +20,8 @@ namespace UnityEngine
         public float startSpeed = 5f;
         public float startSize = 1f;
         public Color startColor = Color.white;
-        bool stopped;
-        public bool isPlaying { get { return !stopped; } }
 
         public int particleCount { get { return list.Count; } }
-        public void Play() { stopped = false; }
-        public void Stop() { stopped = true; }
 
         public void Emit(int count)
         {
@@ -57,7 +53,6 @@ namespace UnityEngine
                 p.position += p.velocity * dt;
                 if (p.lifetime <= 0) list.RemoveAt(i); else list[i] = p;
             }
-            if (!isPlaying) return;
             pending += emissionRate * dt;
             int n = (int)(pending + 1e-4f);
             pending -= n;
@@ -83,7 +78,6 @@ namespace UnityEngine
 
         public int particleCount { get { return list.Count; } }
         public Particle[] particles { get { return list.ToArray(); } }
-        public void ClearParticles() { list.Clear(); }
 
         public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color)
         {

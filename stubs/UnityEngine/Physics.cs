@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Acceleration, Impulse }
 
     public class Rigidbody : Component
     {
@@ -17,7 +17,6 @@ namespace UnityEngine
         public bool isKinematic;
         Vector3 accel, dv, angAccel, dw;
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -114,12 +113,6 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity)
         {
             return Cast(origin, direction, out hitInfo, distance, null);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity)
-        {
-            RaycastHit h;
-            return Cast(origin, direction, out h, distance, null);
         }
 
         // Nearest enabled, active, non-trigger box along the ray, skipping colliders on `ignore`.

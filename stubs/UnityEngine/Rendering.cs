@@ -7,8 +7,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public bool orthographic;
         public float orthographicSize = 5f;
         public int cullingMask = -1;
@@ -46,11 +44,6 @@ namespace UnityEngine
         {
             get { return Engine.ActiveComponents<Camera>().FindAll(c => c.enabled).ToArray(); }
         }
-
-        public static Camera main
-        {
-            get { foreach (Camera c in allCameras) if (c.tag == "MainCamera") return c; return null; }
-        }
     }
 
     public class Material : Object
@@ -65,7 +58,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
         public Material material
         {
@@ -87,51 +79,31 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1f;
-    }
-
-    public class AudioClip : Object
-    {
-        public float length;
     }
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
         public float time;
         public bool loop;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; time = 0f; }
     }
 
     public class Mesh : Object
     {
         Vector3[] verts = new Vector3[0];
-        Vector3[] norms = new Vector3[0];
         int[] tris = new int[0];
         internal MeshFilter owner;
         public Bounds bounds;
         public Mesh() { }
-        internal Mesh(Mesh m) { name = m.name; verts = m.verts; norms = m.norms; tris = m.tris; bounds = m.bounds; }
+        internal Mesh(Mesh m) { name = m.name; verts = m.verts; tris = m.tris; bounds = m.bounds; }
         public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
-        public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
         public int[] triangles { get { return (int[])tris.Clone(); } set { tris = (int[])value.Clone(); } }
 
-        public void RecalculateNormals()
-        {
-            Vector3[] n = new Vector3[verts.Length];
-            for (int i = 0; i + 2 < tris.Length; i += 3)
-            {
-                Vector3 a = verts[tris[i]], b = verts[tris[i + 1]], c = verts[tris[i + 2]];
-                Vector3 f = Vector3.Cross(b - a, c - a);
-                n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            norms = n;
-        }
+        // Normals only light the drawing, which is not rebuilt.
+        public void RecalculateNormals() { }
 
         public void RecalculateBounds()
         {

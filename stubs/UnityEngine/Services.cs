@@ -39,7 +39,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -55,7 +55,6 @@ namespace UnityEngine
         public static Vector3 acceleration { get; set; }
         public static int touchCount { get { return current.Length; } }
         public static Touch GetTouch(int i) { return current[i]; }
-        public static Touch[] touches { get { return (Touch[])current.Clone(); } }
         public static void SetTouches(params Touch[] t) { current = t == null ? new Touch[0] : (Touch[])t.Clone(); }
     }
 
@@ -110,13 +109,8 @@ namespace UnityEngine
 
         public static int GetInt(string key, int def = 0) { return Get(key, def); }
         public static float GetFloat(string key, float def = 0f) { return Get(key, def); }
-        public static string GetString(string key, string def = "") { return Get(key, def); }
         public static void SetInt(string key, int v) { Data[key] = v; }
         public static void SetFloat(string key, float v) { Data[key] = v; }
-        public static void SetString(string key, string v) { Data[key] = v ?? ""; }
-        public static bool HasKey(string key) { return Data.ContainsKey(key); }
-        public static void DeleteKey(string key) { Data.Remove(key); }
-        public static void DeleteAll() { Data.Clear(); }
 
         public static void Save()
         {
@@ -149,10 +143,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color)) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color)) { }
     }
 
     public static class Gizmos
@@ -188,18 +180,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute
-    {
-        public Type type;
-        public RequireComponent(Type type) { this.type = type; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class ExecuteInEditMode : Attribute { }
-
-    public enum SystemLanguage { English, French, German, Italian, Spanish, Russian, Unknown }
+    public enum SystemLanguage { English }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-    public enum Space { World, Self }
+    public enum PrimitiveType { Cube }
 }

@@ -83,16 +83,7 @@ namespace UnityEngine
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void Translate(Vector3 v, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(v) : v;
-        }
-        public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(euler.x, euler.y, euler.z);
-            if (relativeTo == Space.Self) lr = lr * q;
-            else rotation = q * rotation;
-        }
+        public void Translate(Vector3 v) { position += TransformDirection(v); }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
         public void LookAt(Vector3 target, Vector3 worldUp)
