@@ -34,7 +34,7 @@ public class Fx_FadeSprite : MonoBehaviour {
                                             Time.deltaTime * alpha_dump);
 
             if (sprite.alpha == alpha_trg) {
-                animation = true;
+                animation = false;
 
 				// A finished fade-out hides the object; OnFadeScreen gets true after fade-in,
 				// false after fade-out.

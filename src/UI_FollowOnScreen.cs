@@ -28,8 +28,8 @@ public class UI_FollowOnScreen : MonoBehaviour {
 
     void Start (){
         if(target == null){
-            // Finding the target by name throws if no object has that name.
-            target = GameObject.Find(targrt_name).transform;
+            GameObject target_obj = GameObject.Find(targrt_name);
+            if(target_obj != null)target = target_obj.transform;
         }
         
         if (target != null){

@@ -6,15 +6,16 @@ public class misc_rotate : MonoBehaviour {
     public float y;
     public float z;
 
+    private Vector3 _angle;
+
 	void Start () {       
+        _angle = transform.localEulerAngles;
 	}
 
 	/// <summary>
 	/// Spins at x, y, z degrees per second around the local axes.
 	/// </summary>
 	void Update () {
-        Vector3 _angle = transform.localEulerAngles;
-
         _angle.x += Time.deltaTime * x;
         _angle.y += Time.deltaTime * y;
         _angle.z += Time.deltaTime * z;

@@ -30,7 +30,7 @@ public class MenuTests
         return Gizmos.drawn.Exists(s => s.kind == kind && (s.center - center).magnitude < 0.01f);
     }
 
-    [Fact] // J1: the intro fades in; Race fades, shows the loading label and loads the garage; Exit fades and quits; second presses ignored.
+    [Fact] // J1: the intro fades in; Race fades, shows the loading label and loads the garage; Exit fades and quits; second presses ignored; a fade calls back once.
     public void IntroMenu()
     {
         Game.Load(0);
@@ -61,6 +61,16 @@ public class MenuTests
         Engine.Run(0.5f);
         Assert.Equal(0, Application.loadedLevel);
         Assert.Equal(0, Engine.errors);
+
+        // A finished fade calls back once: a state set after it is not acted on.
+        Game.Load(0);
+        Engine.Run(1.1f);
+        menu = Game.Find<MenuShared>("Menu");
+        menu.fade_screen.Fade(false, 10f);
+        Engine.Run(0.2f);
+        menu.menuState = MenuShared.MenuState.GoRace;
+        Engine.Run(0.1f);
+        Assert.Equal(0, Application.loadedLevel);
     }
 
     [Fact] // J2 (and issue 8 item 4): the stats screen shows the session's totals and bests, jump times with one decimal; back goes home.
@@ -185,7 +195,7 @@ public class MenuTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J23: screen size adapt, anim_pos, anim_scale ping-pong, misc_rotate, misc_move and gui_misc's Reload in the race level.
+    [Fact] // J23: screen size adapt, anim_pos, anim_scale ping-pong, misc_rotate (on past 90 degrees), misc_move and gui_misc's Reload in the race level.
     public void SmallBehaviours()
     {
         Screen.width = 800;
@@ -202,6 +212,12 @@ public class MenuTests
         Assert.True(Game.RunUntil(() => pulse.localScale.x == 1f, 1f));
         Assert.Equal(new Vector3(0f, 100f, 0f), GameObject.Find("results_title").transform.localPosition);
         Assert.InRange(Mathf.DeltaAngle(y0, sign.localEulerAngles.y), 20f, 30f);
+        var spin = sign.GetComponent<misc_rotate>();
+        spin.y = 0f;
+        spin.x = 90f;
+        Quaternion r0 = sign.localRotation;
+        Engine.Run(1.5f);
+        Assert.InRange(Quaternion.Angle(r0, sign.localRotation), 130f, 140f);
         Assert.True(weed.position.z > z0 + 0.5f);
         GUI.Click("Reload");
         Engine.Step();
