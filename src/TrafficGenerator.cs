@@ -30,6 +30,8 @@ public class TrafficGenerator : MonoBehaviour {
     private float       tWall_lastGen;
     
     public  float       dPoint_interval = 10; //min interval
+    private GameObject  gPoint1;
+    private GameObject  gPoint2;
     
     void Start(){
         tWall_lastGen           = car_player.gameObject.transform.localPosition.z;
@@ -75,6 +77,8 @@ public class TrafficGenerator : MonoBehaviour {
             Destroy(tcars[i]);
             tcars[i] = null;
         }
+        Destroy(gPoint1);
+        Destroy(gPoint2);
         int tcar_num = 0;
         
         tWall_interval          = Random.Range(tWall_int_min  , tWall_int_max);
@@ -112,8 +116,7 @@ public class TrafficGenerator : MonoBehaviour {
                 zLinePos_min[road_lane] = tWall_pos;
             }
             
-            // The between-lanes test only holds when rLine_from is below rLine_to.
-            if((rLine_to==road_lane) || (road_lane>rLine_from && road_lane < rLine_to)){
+            if((rLine_to==road_lane) || (road_lane>Mathf.Min(rLine_from,rLine_to) && road_lane < Mathf.Max(rLine_from,rLine_to))){
                 zLinePos_max[road_lane] = dPoint_zpos_from - Random.Range(safeDist_min,safeDist_max);
             }else{
                 zLinePos_max[road_lane] = tWall_heigh2;
@@ -138,7 +141,8 @@ public class TrafficGenerator : MonoBehaviour {
                     tcarObj.transform.parent    = traffic_root;
                     tcarObj.transform.localPosition = new Vector3(rLine_c[road_lane], 0, (tcar_trg_pos+(tcar_pfb.car_lenght/2f)));
                     
-                    // More than 20 cars in one wall exceeds tcars and throws.
+                    // tcars doubles when a wall has more cars than it holds.
+                    if(tcar_num==tcars.Length){System.Array.Resize(ref tcars, tcars.Length*2);}
                     tcars[tcar_num] = tcarObj;
                     tcar_num+=1;
                     
@@ -150,7 +154,7 @@ public class TrafficGenerator : MonoBehaviour {
         }
             
         //SafeDistancePoints
-        GameObject   gPoint1 = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        gPoint1 = GameObject.CreatePrimitive(PrimitiveType.Cube);
         
         gPoint1.transform.parent = traffic_root;
         gPoint1.transform.localPosition = new Vector3(dPoint[0].x,0,dPoint[0].y);
@@ -159,7 +163,7 @@ public class TrafficGenerator : MonoBehaviour {
             
         
         
-        GameObject   gPoint2 = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        gPoint2 = GameObject.CreatePrimitive(PrimitiveType.Cube);
         
         gPoint2.transform.parent = traffic_root;
         gPoint2.transform.localPosition = new Vector3(dPoint[1].x,0,dPoint[1].y);

@@ -52,7 +52,7 @@ public class tCar : MonoBehaviour {
 	public float car_lenght;
 	public float car_wight;
 
-	AudioSource fx_sound_engine;
+	public AudioSource fx_sound_engine;
 
 	public float next_car_offcet;
 	public float force_forward;
@@ -191,6 +191,7 @@ public class tCar : MonoBehaviour {
 
 	void Update(){
 		if(!emergency_stop){
+			current_line=0;
 			if(transform.position.x>road_manager.road_lines[0]+1.75f){current_line=1;}
 			if(transform.position.x>road_manager.road_lines[1]+1.75f){current_line=2;}
 			if(transform.position.x>road_manager.road_lines[2]+1.75f){current_line=3;}
@@ -226,10 +227,10 @@ public class tCar : MonoBehaviour {
 							// Moving hits count only if this car is faster, so a quicker car ahead
 							// is ignored.
 							if(speed_forward>_hit.rigidbody.velocity.z){
-								obstacle_distance=_hit.point.z-detectors[d].z;
+								obstacle_distance=Mathf.Min(obstacle_distance,_hit.point.z-detectors[d].z);
 							}
 						}else{
-							obstacle_distance=_hit.point.z-detectors[d].z;
+							obstacle_distance=Mathf.Min(obstacle_distance,_hit.point.z-detectors[d].z);
 						}
 					}
 				}
@@ -285,6 +286,8 @@ public class tCar : MonoBehaviour {
 					if(obstacle_distance<5){
 						rigidbody.drag=Remap(obstacle_distance,5,0,1,6);
 						obstacle_ahead=true;
+					}else{
+						rigidbody.drag=1;
 					}
 				}
 			}else{
@@ -434,7 +437,7 @@ public class tCar : MonoBehaviour {
 		foreach (ContactPoint contact in collisionInfo.contacts) {			
 			if(collisionInfo.transform.tag=="Player"){
 				crashed_contact_time+=Time.deltaTime;
-			
+				break;
 			}
 		}
 	}

@@ -71,12 +71,21 @@ public class tCar_Damage : MonoBehaviour
 
 	}
 
+	private void OnDestroy()
+	{
+		// The mesh copies Awake made are this car's own.
+		for (int I = 0; I < DeformMeshes.Length; I++) {
+			Destroy (DeformMeshes[I].mesh);
+		}
+	}
+
 	private void Update()
 	{
 		ProcessImpacts ();
 		ProcessDrags (Vector3.zero, Vector3.zero, false);
 
 		Vector3 deformVelocity = Vector3.zero;
+		Vector3 deformPosition = localImpactPosition;
 		
 		int I;
 		// An impact takes priority over a drag in the same frame; either one must be faster than
@@ -87,9 +96,10 @@ public class tCar_Damage : MonoBehaviour
 			// Drags dent with a scale of 0.01 instead of 0.2, so a scrape dents 20 times less than
 			// an impact of the same speed.
 			deformVelocity = transform.TransformDirection (localDragVelocityDiscrete) * multiplier * .01f;
+			deformPosition = localDragPositionDiscrete;
 		} 
 		if (deformVelocity.sqrMagnitude > 0) {
-			Vector3 deformPoint = transform.TransformPoint (localImpactPosition);
+			Vector3 deformPoint = transform.TransformPoint (deformPosition);
 
 			// Damage adds up the world-space dent velocity each time a dent is applied; there is
 			// no upper limit.

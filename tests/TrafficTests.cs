@@ -29,7 +29,7 @@ public class TrafficTests
 
     static int Lane(float x) { return System.Array.FindIndex(Levels.Lanes, l => Mathf.Abs(l - x) < 0.05f); }
 
-    [Fact] // J9: a car holds its speed, changes lane with its indicator, steers around an obstacle (sideways speed capped leftwards too); a car closing in brakes with brake lights
+    [Fact] // J9: a car holds its speed, changes lane with its indicator (down to lane 0 too), steers around an obstacle (sideways speed capped leftwards too); a car closing in brakes with brake lights, for the nearest of its rays' hits
     public void TrafficCarDrives()
     {
         var rm = Calm().roadManager;
@@ -49,6 +49,19 @@ public class TrafficTests
         float vx = 0f;
         Assert.True(Game.RunUntil(() => { vx = Mathf.Min(vx, a.rigidbody.velocity.x); return !a.relocating; }, 5f));
         Assert.InRange(vx, -1.1f, -0.9f);
+        // A change into lane 0 leaves the car in lane 0.
+        var e = Put(rm, 1, 0f, 15f, -1);
+        Assert.True(Game.RunUntil(() => !e.relocating, 5f));
+        Assert.Equal(0, e.current_line);
+        // The nearest of the forward rays' hits counts: a slow car 3 ahead, a farther one seen by the right ray only.
+        var b = Put(rm, 1, 0f, 15f);
+        var near = Put(rm, 1, 30f, 1f);
+        var far = Put(rm, 1, 60f, 1f);
+        Vector3 front = b.transform.position + new Vector3(0, 0, b.car_lenght / 2f);
+        near.transform.position = front + new Vector3(0, 0, 3f + near.car_lenght / 2f);
+        far.transform.position = front + new Vector3(1.2f, 0, 8f + far.car_lenght / 2f);
+        Engine.Step();
+        Assert.InRange(b.obstacle_distance, 2.5f, 3.1f);
         Assert.Equal(0, Engine.errors);
     }
 
@@ -325,7 +338,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J22 (issue 8 item 8): TrafficFlow queues pooled cars per lane at its horizon; TrafficGenerator builds a car wall spaced by each car's own length
+    [Fact] // J22 (issue 8 item 8): TrafficFlow queues pooled cars per lane at its horizon; TrafficGenerator builds a car wall spaced by each car's own length, of any size, clear of the lane change either way
     public void OtherGenerators()
     {
         var pm = Calm();
@@ -352,6 +365,28 @@ public class TrafficTests
             for (int i = 1; i < l.Count; i++)
                 Assert.InRange(l[i].transform.position.z - l[i - 1].transform.position.z - (l[i].car_lenght + l[i - 1].car_lenght) / 2f, gen.tcar_offcet_min - 0.01f, gen.tcar_offcet_max + 0.01f);
         }
+        // Walls of more than twenty cars; the change's end lane and the lanes it crosses end before it, leftwards too.
+        gen.tWall_h_min = gen.tWall_h_max = 200f;
+        int leftwards = 0, most = 0;
+        for (int k = 0; k < 30 && leftwards == 0; k++)
+        {
+            foreach (var c in wall) c.transform.position += Vector3.back * 1000f;
+            Assert.True(Game.RunUntil(() => wall[0] == null, 2f));
+            wall = gen.traffic_root.GetComponentsInChildren<tCar>().Where(c => c.name.StartsWith("tcar_prefab")).ToList();
+            most = Mathf.Max(most, wall.Count);
+            var marks = gen.traffic_root.Cast<Transform>().Where(t => t.name == "Cube").OrderBy(t => t.localPosition.z).ToList();
+            int from = Lane(marks[marks.Count - 2].localPosition.x), to = Lane(marks[marks.Count - 1].localPosition.x);
+            float limit = marks[marks.Count - 2].localPosition.z - gen.safeDist_min;
+            foreach (var c in wall)
+            {
+                int l = Lane(c.transform.localPosition.x);
+                if (l == to || (l > Mathf.Min(from, to) && l < Mathf.Max(from, to)))
+                    Assert.True(c.transform.localPosition.z + c.car_lenght / 2f < limit);
+            }
+            if (from - to > 1) leftwards++;
+        }
+        Assert.Equal(1, leftwards);
+        Assert.True(most > 20);
         Assert.Equal(0, Engine.errors);
     }
 
