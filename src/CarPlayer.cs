@@ -248,6 +248,7 @@ public class CarPlayer : MonoBehaviour {
             float motor_final = motor_normal;
             if (playManager.button_nos.is_pressed)
             {
+                nos_deactive_time = 0;
                 if (!nos_activated && nos_amount > 0.2f)
                 {
                     fx_sound_NoS.Play();
@@ -550,7 +551,7 @@ public class CarPlayer : MonoBehaviour {
         if (other.transform.tag != "road_border" || h>1)
         {
             Vector3 ai = (rigidbody.velocity - veloyty_last) / Time.fixedDeltaTime;
-            Vector3 point = other.contacts[0].point;
+            Vector3 point = transform.InverseTransformPoint(other.contacts[0].point);
 
             if (point.z > 0.85f || other.transform.tag == "road_plane")
             {

@@ -164,7 +164,10 @@ public class PlayManager : MonoBehaviour
 		Vector3 localPosition = palyer_car.transform.localPosition;
 		localPosition.z += playercar_intial_offset;
 		palyer_car.transform.localPosition = localPosition;
-		SessionManager.instance.OnRaceRestarted();
+		if (SessionManager.instance != null)
+		{
+			SessionManager.instance.OnRaceRestarted();
+		}
 	}
 
 	private void Update()

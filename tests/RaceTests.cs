@@ -213,12 +213,21 @@ public class RaceTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // CarPlayer's damage stages: hits under 100 add nothing; over 300 smoke 1, over 700 smoke 2, over 1000 a wreck without explosion.
+    [Fact] // CarPlayer's damage stages: hits under 100 or on the side add nothing; over 300 smoke 1, over 700 smoke 2, over 1000 a wreck without explosion.
     public void DamageStages()
     {
         PlayManager pm = Intro();
         CarPlayer cp = pm.palyer_car;
         Hit(pm, 1.5f);
+        Assert.Equal(0f, cp.damage_velox);
+        // A hit on the car's side is not frontal, whatever the car's place on the road.
+        GameObject wall = pm.obstacle_pool.First(o => o.name == "obstacle_barrier_0").gameObject;
+        wall.SetActive(false);
+        Drive(cp, 8f);
+        cp.rigidbody.velocity = new Vector3(6f, 0, 8f);
+        wall.transform.position = new Vector3(cp.transform.position.x + 2.2f, 0, cp.transform.position.z);
+        wall.SetActive(true);
+        Engine.Run(0.3f);
         Assert.Equal(0f, cp.damage_velox);
         Hit(pm, 8f);
         Hit(pm, 9f);
