@@ -22,13 +22,20 @@ public class RaceTests
         }
     }
 
-    static void Hit(PlayManager pm, float v)
+    // A barrier 2.2 ahead of the car driving at v, or, with a sideways speed, 2.2 to its side.
+    static void Hit(PlayManager pm, float v, float sideways = 0f)
     {
         CarPlayer cp = pm.palyer_car;
         GameObject wall = pm.obstacle_pool.First(o => o.name == "obstacle_barrier_0").gameObject;
         wall.SetActive(false);
         Drive(cp, v);
-        wall.transform.position = new Vector3(cp.transform.position.x, 0, cp.transform.position.z + 2.2f);
+        Vector3 at = new Vector3(0, 0, 2.2f);
+        if (sideways > 0f)
+        {
+            at = new Vector3(2.2f, 0, 0);
+            cp.rigidbody.velocity = new Vector3(sideways, 0, v);
+        }
+        wall.transform.position = new Vector3(cp.transform.position.x + at.x, 0, cp.transform.position.z + at.z);
         wall.SetActive(true);
         Engine.Run(0.3f);
     }
@@ -221,13 +228,7 @@ public class RaceTests
         Hit(pm, 1.5f);
         Assert.Equal(0f, cp.damage_velox);
         // A hit on the car's side is not frontal, whatever the car's place on the road.
-        GameObject wall = pm.obstacle_pool.First(o => o.name == "obstacle_barrier_0").gameObject;
-        wall.SetActive(false);
-        Drive(cp, 8f);
-        cp.rigidbody.velocity = new Vector3(6f, 0, 8f);
-        wall.transform.position = new Vector3(cp.transform.position.x + 2.2f, 0, cp.transform.position.z);
-        wall.SetActive(true);
-        Engine.Run(0.3f);
+        Hit(pm, 8f, 6f);
         Assert.Equal(0f, cp.damage_velox);
         Hit(pm, 8f);
         Hit(pm, 9f);
