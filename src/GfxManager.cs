@@ -1,253 +1,170 @@
 using System;
 using UnityEngine;
 
-// Token: 0x0200015A RID: 346
 public class GfxManager : MonoBehaviour
 {
-    // Token: 0x04000664 RID: 1636
     public PlayManager playManager;
 
-    // Token: 0x04000665 RID: 1637
     private CarPlayer carPlayer;
 
-    // Token: 0x04000666 RID: 1638
     public Camera cam_follow;
 
-    // Token: 0x04000667 RID: 1639
     public UI_FollowOnScreen[] fx_stoplight_flares = new UI_FollowOnScreen[2];
 
-    // Token: 0x04000668 RID: 1640
     public UI_FollowOnScreen[] fx_nos_flares = new UI_FollowOnScreen[2];
 
-    // Token: 0x04000669 RID: 1641
     public Transform panel_hud;
 
-    // Token: 0x0400066A RID: 1642
     public GameObject hud_bonusLable;
 
-    // Token: 0x0400066B RID: 1643
     public Transform hud_trg_hud_bonus_L;
 
-    // Token: 0x0400066C RID: 1644
     public Transform hud_trg_hud_bonus_R;
 
-    // Token: 0x0400066D RID: 1645
     public Transform hud_trg_hud_bonus_Center;
 
-    // Token: 0x0400066E RID: 1646
     public UISprite[] dashboard_trg;
 
-    // Token: 0x0400066F RID: 1647
     private ParticleEmitter[] fx_nos_trail = new ParticleEmitter[2];
 
-    // Token: 0x04000670 RID: 1648
     private float fx_nos_trail_deactivetime;
 
-    // Token: 0x04000671 RID: 1649
     public Transform fx_stoplightProjector;
 
-    // Token: 0x04000672 RID: 1650
     public UIPanel dash_kmh_broken;
 
-    // Token: 0x04000673 RID: 1651
     public UIPanel dash_rpm_broken;
 
-    // Token: 0x04000674 RID: 1652
     public UIPanel basted_root;
 
-    // Token: 0x04000675 RID: 1653
     public UISlider basted_bar;
 
-    // Token: 0x04000676 RID: 1654
     public GameObject ui_root_guiMain;
 
-    // Token: 0x04000677 RID: 1655
     public GameObject ui_root_pauseScreen;
 
-    // Token: 0x04000678 RID: 1656
     public Transform dash_kmh;
 
-    // Token: 0x04000679 RID: 1657
     public Transform dash_rpm;
 
-    // Token: 0x0400067A RID: 1658
     public Transform dash_brake;
 
-    // Token: 0x0400067B RID: 1659
     public Transform dash_accel;
 
-    // Token: 0x0400067C RID: 1660
     public UILabel[] meterBox;
 
-    // Token: 0x0400067D RID: 1661
     public UIPanel fade_sprite;
 
-    // Token: 0x0400067E RID: 1662
     private float fade_sprite_alph;
 
-    // Token: 0x0400067F RID: 1663
     private float fade_sprite_dump = 0.7f;
 
-    // Token: 0x04000680 RID: 1664
     private bool fade_retry_animation;
 
-    // Token: 0x04000681 RID: 1665
     private bool fade_home_animation;
 
-    // Token: 0x04000682 RID: 1666
     public UISprite fadetop_sprite;
 
-    // Token: 0x04000683 RID: 1667
     public UISprite fadedonw_sprite;
 
-    // Token: 0x04000684 RID: 1668
     public Color[] fadetop_color;
 
-    // Token: 0x04000685 RID: 1669
     public Color[] fadedonw_color;
 
-    // Token: 0x04000686 RID: 1670
     private int fadetop_target;
 
-    // Token: 0x04000687 RID: 1671
     public float fadetop_dump = 1f;
 
-    // Token: 0x04000688 RID: 1672
     private bool fadetop_active;
 
-    // Token: 0x04000689 RID: 1673
     private bool showroom_init;
 
-    // Token: 0x0400068A RID: 1674
     private bool showroom_totals;
 
-    // Token: 0x0400068B RID: 1675
     private float showroom_init_time;
 
-    // Token: 0x0400068C RID: 1676
     public GameObject[] gameplay_gui;
 
-    // Token: 0x0400068D RID: 1677
     public GameObject showroom_gui;
 
-    // Token: 0x0400068E RID: 1678
     public GameObject showroom;
 
-    // Token: 0x0400068F RID: 1679
     public UIPanel showroom_panel_bottom;
 
-    // Token: 0x04000690 RID: 1680
     public GameObject world;
 
-    // Token: 0x04000691 RID: 1681
     private bool stats_computed;
 
-    // Token: 0x04000692 RID: 1682
     public UILabel st_distance_value;
 
-    // Token: 0x04000693 RID: 1683
     public UILabel st_distance_income;
 
-    // Token: 0x04000694 RID: 1684
     private float st_distance_income_computing;
 
-    // Token: 0x04000695 RID: 1685
     private int st_distance_incomeTotal;
 
-    // Token: 0x04000696 RID: 1686
     public UILabel st_overtakes_value;
 
-    // Token: 0x04000697 RID: 1687
     public UILabel st_overtakes_income;
 
-    // Token: 0x04000698 RID: 1688
     private float st_overtakes_income_computing;
 
-    // Token: 0x04000699 RID: 1689
     private int st_overtakes_incomeTotal;
 
-    // Token: 0x0400069A RID: 1690
     public UILabel st_jump_value;
 
-    // Token: 0x0400069B RID: 1691
     public UILabel st_jump_income;
 
-    // Token: 0x0400069C RID: 1692
     private float st_jump_income_computing;
 
-    // Token: 0x0400069D RID: 1693
     private int st_jump_incomeTotal;
 
-    // Token: 0x0400069E RID: 1694
     public UILabel st_demolitions_value;
 
-    // Token: 0x0400069F RID: 1695
     public UILabel st_demolitions_income;
 
-    // Token: 0x040006A0 RID: 1696
     private float st_demolitions_income_computing;
 
-    // Token: 0x040006A1 RID: 1697
     private int st_demolitions_incomeTotal;
 
-    // Token: 0x040006A2 RID: 1698
     private int st_money_income_total;
 
-    // Token: 0x040006A3 RID: 1699
     public UILabel st_money_income_total_lable;
 
-    // Token: 0x040006A4 RID: 1700
     private int stats_calc_speed = 15;
 
-    // Token: 0x040006A5 RID: 1701
     public Transform vechicle_pos_show;
 
-    // Token: 0x040006A6 RID: 1702
     public AudioSource track_danger;
 
-    // Token: 0x040006A7 RID: 1703
     public AudioSource track_music;
 
-    // Token: 0x040006A8 RID: 1704
     public UISprite nos_sprite;
 
-    // Token: 0x040006A9 RID: 1705
     public UISprite[] copfx;
 
-    // Token: 0x040006AA RID: 1706
     private int copfx_active;
 
-    // Token: 0x040006AB RID: 1707
     private int copfx_count;
 
-    // Token: 0x040006AC RID: 1708
     public float copfx_dump = 5f;
 
-    // Token: 0x040006AD RID: 1709
     private bool intro = true;
 
-    // Token: 0x040006AE RID: 1710
     public float intro_distance = 30f;
 
-    // Token: 0x040006AF RID: 1711
     public float distance_dump = 10f;
 
-    // Token: 0x040006B0 RID: 1712
     private float copcar_y = 0.027f;
 
-    // Token: 0x040006B1 RID: 1713
     public GameObject[] copcars_intro;
 
-    // Token: 0x040006B2 RID: 1714
     private float[] copcars_speed;
 
-    // Token: 0x040006B3 RID: 1715
     private UI_SpawnAtPos hud_bonusCenterInstance;
 
-    // Token: 0x040006B4 RID: 1716
     private float hud_bonusCenter_lastUpdate;
 
-    // Token: 0x06000647 RID: 1607 RVA: 0x00053438 File Offset: 0x00051838
     private void Start()
     {
         // The car is cached once here, so Update assumes the play manager has its player car
@@ -278,7 +195,6 @@ public class GfxManager : MonoBehaviour
         this.fx_nos_trail[1].gameObject.SetActive(false);
     }
 
-    // Token: 0x06000648 RID: 1608 RVA: 0x00053598 File Offset: 0x00051998
     public void AddHudLable(int hud_type, int hud_side, string hud_text)
     {
         if (hud_type == 1)
@@ -330,7 +246,6 @@ public class GfxManager : MonoBehaviour
         }
     }
 
-    // Token: 0x06000649 RID: 1609 RVA: 0x000536DC File Offset: 0x00051ADC
     private void Update()
     {
         // Distance is shown as stats_distance × 0.65, the same factor the results screen uses. For
@@ -645,13 +560,11 @@ public class GfxManager : MonoBehaviour
         }
     }
 
-    // Token: 0x0600064A RID: 1610 RVA: 0x00053F0A File Offset: 0x0005230A
     private void ShowroomTotals()
     {
         this.showroom_totals = true;
     }
 
-    // Token: 0x0600064B RID: 1611 RVA: 0x00053F14 File Offset: 0x00052314
     private void SwitchToShowroom()
     {
 
@@ -710,7 +623,6 @@ public class GfxManager : MonoBehaviour
         Debug.Log("ads here");
     }
 
-    // Token: 0x0600064C RID: 1612 RVA: 0x00054381 File Offset: 0x00052781
     public void ScreenRetryStart()
     {
         Debug.Log("ScreenRetryStart");
@@ -718,7 +630,6 @@ public class GfxManager : MonoBehaviour
         this.fade_sprite_alph = 0f;
     }
 
-    // Token: 0x0600064D RID: 1613 RVA: 0x000543A0 File Offset: 0x000527A0
     public void ScreenHomeStart()
     {
         Debug.Log("ScreenHomeStart");
@@ -726,21 +637,18 @@ public class GfxManager : MonoBehaviour
         this.fade_sprite_alph = 0f;
     }
 
-    // Token: 0x0600064E RID: 1614 RVA: 0x000543BF File Offset: 0x000527BF
     public void OnFadetop(int trg_color)
     {
         this.fadetop_target = trg_color;
         this.fadetop_active = true;
     }
 
-    // Token: 0x0600064F RID: 1615 RVA: 0x000543D0 File Offset: 0x000527D0
     public void OnGamePause(bool state)
     {
         this.ui_root_guiMain.SetActive(!state);
         this.ui_root_pauseScreen.SetActive(state);
     }
 
-    // Token: 0x06000650 RID: 1616 RVA: 0x000543F0 File Offset: 0x000527F0
     private void BustedBar()
     {
         float to = 0f;
@@ -767,7 +675,6 @@ public class GfxManager : MonoBehaviour
         }
     }
 
-    // Token: 0x06000651 RID: 1617 RVA: 0x000544BC File Offset: 0x000528BC
     private void SoundTrack()
     {
         float to = 1f;
@@ -794,7 +701,6 @@ public class GfxManager : MonoBehaviour
         this.track_danger.volume = Mathf.MoveTowards(this.track_danger.volume, to2, Time.deltaTime * num);
     }
 
-    // Token: 0x06000652 RID: 1618 RVA: 0x000545B0 File Offset: 0x000529B0
     private void DashboardSigns()
     {
         float num = 0f;
@@ -854,7 +760,6 @@ public class GfxManager : MonoBehaviour
         }
     }
 
-    // Token: 0x06000653 RID: 1619 RVA: 0x000547AC File Offset: 0x00052BAC
     public static float Remap(float value, float from1, float to1, float from2, float to2, bool calmp)
     {
         // This is a linear map from [from1, to1] to [from2, to2]. When clamping, from2 must not be
