@@ -199,24 +199,24 @@ public class GfxManager : MonoBehaviour
     {
         if (hud_type == 1)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(this.hud_bonusLable, Vector3.zero, Quaternion.identity) as GameObject;
-            UI_SpawnAtPos component = gameObject.GetComponent<UI_SpawnAtPos>();
-            component.text = hud_text;
+            GameObject label_obj = UnityEngine.Object.Instantiate(this.hud_bonusLable, Vector3.zero, Quaternion.identity) as GameObject;
+            UI_SpawnAtPos label = label_obj.GetComponent<UI_SpawnAtPos>();
+            label.text = hud_text;
 
             // Side 1 picks the R target and any other value picks L.
             if (hud_side == 1)
             {
-                component.target = this.hud_trg_hud_bonus_R;
+                label.target = this.hud_trg_hud_bonus_R;
             }
             else
             {
-                component.target = this.hud_trg_hud_bonus_L;
+                label.target = this.hud_trg_hud_bonus_L;
             }
-            gameObject.transform.parent = this.panel_hud;
+            label_obj.transform.parent = this.panel_hud;
             // Copying lossyScale into localScale after reparenting undoes the change in scale that
             // the panel's scale would otherwise add.
-            gameObject.transform.localScale = gameObject.transform.lossyScale;
-            gameObject.SetActive(true);
+            label_obj.transform.localScale = label_obj.transform.lossyScale;
+            label_obj.SetActive(true);
         }
         if (hud_type == 2)
         {
@@ -224,19 +224,19 @@ public class GfxManager : MonoBehaviour
             // rewrite its text instead of spawning a new label.
             if (this.hud_bonusCenterInstance == null)
             {
-                GameObject gameObject2 = UnityEngine.Object.Instantiate(this.hud_bonusLable, Vector3.zero, Quaternion.identity) as GameObject;
-                UI_SpawnAtPos component2 = gameObject2.GetComponent<UI_SpawnAtPos>();
-                component2.text = hud_text;
+                GameObject label_obj = UnityEngine.Object.Instantiate(this.hud_bonusLable, Vector3.zero, Quaternion.identity) as GameObject;
+                UI_SpawnAtPos label = label_obj.GetComponent<UI_SpawnAtPos>();
+                label.text = hud_text;
 
-                gameObject2.transform.parent = this.panel_hud;
+                label_obj.transform.parent = this.panel_hud;
                 // The type 2 label is drawn 1.3 times larger and follows its target while it is
                 // still being updated.
-                gameObject2.transform.localScale = gameObject2.transform.lossyScale * 1.3f;
-                component2.follow = true;
-                component2.target = this.hud_trg_hud_bonus_Center;
-                gameObject2.SetActive(true);
+                label_obj.transform.localScale = label_obj.transform.lossyScale * 1.3f;
+                label.follow = true;
+                label.target = this.hud_trg_hud_bonus_Center;
+                label_obj.SetActive(true);
                 this.hud_bonusCenter_lastUpdate = Time.time;
-                this.hud_bonusCenterInstance = component2;
+                this.hud_bonusCenterInstance = label;
             }
             else
             {
@@ -250,9 +250,9 @@ public class GfxManager : MonoBehaviour
     {
         // Distance is shown as stats_distance × 0.65, the same factor the results screen uses. For
         // example, 1000 gives 650.
-        if (Mathf.FloorToInt((float)this.playManager.stats_distance * 0.65f) > 0)
+        if (Mathf.FloorToInt(this.playManager.stats_distance * 0.65f) > 0)
         {
-            string text = Mathf.FloorToInt((float)this.playManager.stats_distance * 0.65f).ToString();
+            string text = Mathf.FloorToInt(this.playManager.stats_distance * 0.65f).ToString();
             // The digits are filled from the right, so meterBox[0] holds the ones digit. If the
             // number has fewer digits than there are boxes, the loop stops and the higher boxes
             // keep their old text.
@@ -272,14 +272,14 @@ public class GfxManager : MonoBehaviour
         }
         // Boost below 0.2 shows an empty gauge, and full boost fills it to 0.65. For example, 0.6
         // gives 0.325.
-        this.nos_sprite.fillAmount = GfxManager.Remap(this.carPlayer.nos_amount, 0.2f, 1f, 0f, 0.65f, true);
+        this.nos_sprite.fillAmount = Remap(this.carPlayer.nos_amount, 0.2f, 1f, 0f, 0.65f, true);
         if (this.fadetop_active)
         {
-            Color a = this.fadetop_sprite.color;
-            a = Color.Lerp(a, this.fadetop_color[this.fadetop_target], Time.deltaTime * this.fadetop_dump);
-            this.fadetop_sprite.color = a;
+            Color color = this.fadetop_sprite.color;
+            color = Color.Lerp(color, this.fadetop_color[this.fadetop_target], Time.deltaTime * this.fadetop_dump);
+            this.fadetop_sprite.color = color;
             // The fade ends when red, green and blue are each within 0.01 of the preset.
-            if (Mathf.Abs(a.r - this.fadetop_color[this.fadetop_target].r) < 0.01f && Mathf.Abs(a.g - this.fadetop_color[this.fadetop_target].g) < 0.01f && Mathf.Abs(a.b - this.fadetop_color[this.fadetop_target].b) < 0.01f)
+            if (Mathf.Abs(color.r - this.fadetop_color[this.fadetop_target].r) < 0.01f && Mathf.Abs(color.g - this.fadetop_color[this.fadetop_target].g) < 0.01f && Mathf.Abs(color.b - this.fadetop_color[this.fadetop_target].b) < 0.01f)
             {
                 this.fadetop_active = false;
             }
@@ -356,17 +356,17 @@ public class GfxManager : MonoBehaviour
         this.DashboardSigns();
         this.BustedBar();
         this.SoundTrack();
-        float num = 0f;
+        float stoplight_alpha = 0f;
         // Negative forward input counts as braking, and the brake-light flares fade in.
         if (this.carPlayer.forward_value < 0f)
         {
-            num = 1f;
+            stoplight_alpha = 1f;
         }
-        this.fx_stoplight_flares[0].alpha_trg = num;
-        this.fx_stoplight_flares[1].alpha_trg = num;
+        this.fx_stoplight_flares[0].alpha_trg = stoplight_alpha;
+        this.fx_stoplight_flares[1].alpha_trg = stoplight_alpha;
         // The flares are activated only outside intro mode. They are never deactivated here;
         // fading them out is left to the alpha target.
-        if (num > 0f && !this.playManager.intro_mode)
+        if (stoplight_alpha > 0f && !this.playManager.intro_mode)
         {
             if (!this.fx_stoplight_flares[0].gameObject.activeSelf)
             {
@@ -377,14 +377,14 @@ public class GfxManager : MonoBehaviour
                 this.fx_stoplight_flares[1].gameObject.SetActive(true);
             }
         }
-        float num2 = 0f;
+        float nos_alpha = 0f;
         if (this.carPlayer.nos_activated && !this.carPlayer.wrecked)
         {
-            num2 = 1f;
+            nos_alpha = 1f;
         }
-        this.fx_nos_flares[0].alpha_trg = num2;
-        this.fx_nos_flares[1].alpha_trg = num2;
-        if (num2 > 0f && !this.playManager.intro_mode)
+        this.fx_nos_flares[0].alpha_trg = nos_alpha;
+        this.fx_nos_flares[1].alpha_trg = nos_alpha;
+        if (nos_alpha > 0f && !this.playManager.intro_mode)
         {
             if (!this.fx_nos_flares[0].gameObject.activeSelf)
             {
@@ -395,7 +395,7 @@ public class GfxManager : MonoBehaviour
                 this.fx_nos_flares[1].gameObject.SetActive(true);
             }
         }
-        if (num2 > 0f)
+        if (nos_alpha > 0f)
         {
             this.fx_nos_trail[0].gameObject.SetActive(true);
             this.fx_nos_trail[1].gameObject.SetActive(true);
@@ -419,8 +419,8 @@ public class GfxManager : MonoBehaviour
         Vector3 localPosition = this.fx_stoplightProjector.transform.localPosition;
         // The projector target height is 0.3 while braking and 1.3 otherwise. It is hidden once it
         // rises above 1, which takes about 0.14 s at 5 units per second.
-        float b = 1f - num + 0.3f;
-        localPosition.y = Mathf.MoveTowards(localPosition.y, b, Time.deltaTime * 5f);
+        float projector_y = 1f - stoplight_alpha + 0.3f;
+        localPosition.y = Mathf.MoveTowards(localPosition.y, projector_y, Time.deltaTime * 5f);
         this.fx_stoplightProjector.transform.localPosition = localPosition;
         if (localPosition.y > 1f)
         {
@@ -471,15 +471,15 @@ public class GfxManager : MonoBehaviour
         {
             this.copfx[0].gameObject.SetActive(true);
             this.copfx[1].gameObject.SetActive(true);
-            float num3 = 0.5f;
+            float copfx_alpha = 0.5f;
             // Each light steps through 0.5 and 0 five times, starting at 0. It counts one step
             // each time the target is reached, and after five steps the other light takes over.
             if (this.copfx_count == 0 || this.copfx_count == 2 || this.copfx_count == 4)
             {
-                num3 = 0f;
+                copfx_alpha = 0f;
             }
-            this.copfx[this.copfx_active].alpha = Mathf.MoveTowards(this.copfx[this.copfx_active].alpha, num3, Time.deltaTime * this.copfx_dump);
-            if (this.copfx[this.copfx_active].alpha == num3)
+            this.copfx[this.copfx_active].alpha = Mathf.MoveTowards(this.copfx[this.copfx_active].alpha, copfx_alpha, Time.deltaTime * this.copfx_dump);
+            if (this.copfx[this.copfx_active].alpha == copfx_alpha)
             {
                 this.copfx_count++;
             }
@@ -503,46 +503,41 @@ public class GfxManager : MonoBehaviour
         }
         if (this.showroom_totals)
         {
-            bool flag = true;
             // Each line counts up by 15 per frame, so the speed depends on frame rate, and it is
             // clamped to its total. For example, a total of 100 takes 7 frames.
-            if (this.st_distance_income_computing < (float)this.st_distance_incomeTotal)
+            if (this.st_distance_income_computing < this.st_distance_incomeTotal)
             {
-                flag = false;
-                this.st_distance_income_computing += (float)this.stats_calc_speed;
-                if (this.st_distance_income_computing > (float)this.st_distance_incomeTotal)
+                this.st_distance_income_computing += this.stats_calc_speed;
+                if (this.st_distance_income_computing > this.st_distance_incomeTotal)
                 {
-                    this.st_distance_income_computing = (float)this.st_distance_incomeTotal;
+                    this.st_distance_income_computing = this.st_distance_incomeTotal;
                 }
                 this.st_distance_income.text = "+" + SessionManager.MoneyToString(Mathf.FloorToInt(this.st_distance_income_computing)) + "$";
             }
-            if (this.st_overtakes_income_computing < (float)this.st_overtakes_incomeTotal)
+            if (this.st_overtakes_income_computing < this.st_overtakes_incomeTotal)
             {
-                flag = false;
-                this.st_overtakes_income_computing += (float)this.stats_calc_speed;
-                if (this.st_overtakes_income_computing > (float)this.st_overtakes_incomeTotal)
+                this.st_overtakes_income_computing += this.stats_calc_speed;
+                if (this.st_overtakes_income_computing > this.st_overtakes_incomeTotal)
                 {
-                    this.st_overtakes_income_computing = (float)this.st_overtakes_incomeTotal;
+                    this.st_overtakes_income_computing = this.st_overtakes_incomeTotal;
                 }
                 this.st_overtakes_income.text = "+" + SessionManager.MoneyToString(Mathf.FloorToInt(this.st_overtakes_income_computing)) + "$";
             }
-            if (this.st_jump_income_computing < (float)this.st_jump_incomeTotal)
+            if (this.st_jump_income_computing < this.st_jump_incomeTotal)
             {
-                flag = false;
-                this.st_jump_income_computing += (float)this.stats_calc_speed;
-                if (this.st_jump_income_computing > (float)this.st_jump_incomeTotal)
+                this.st_jump_income_computing += this.stats_calc_speed;
+                if (this.st_jump_income_computing > this.st_jump_incomeTotal)
                 {
-                    this.st_jump_income_computing = (float)this.st_jump_incomeTotal;
+                    this.st_jump_income_computing = this.st_jump_incomeTotal;
                 }
                 this.st_jump_income.text = "+" + SessionManager.MoneyToString(Mathf.FloorToInt(this.st_jump_income_computing)) + "$";
             }
-            if (this.st_demolitions_income_computing < (float)this.st_demolitions_incomeTotal)
+            if (this.st_demolitions_income_computing < this.st_demolitions_incomeTotal)
             {
-                flag = false;
-                this.st_demolitions_income_computing += (float)this.stats_calc_speed;
-                if (this.st_demolitions_income_computing > (float)this.st_demolitions_incomeTotal)
+                this.st_demolitions_income_computing += this.stats_calc_speed;
+                if (this.st_demolitions_income_computing > this.st_demolitions_incomeTotal)
                 {
-                    this.st_demolitions_income_computing = (float)this.st_demolitions_incomeTotal;
+                    this.st_demolitions_income_computing = this.st_demolitions_incomeTotal;
                 }
                 this.st_demolitions_income.text = "+" + SessionManager.MoneyToString(Mathf.FloorToInt(this.st_demolitions_income_computing)) + "$";
             }
@@ -570,23 +565,23 @@ public class GfxManager : MonoBehaviour
 
         // Distance pays half of the shown metres. For example, a stats_distance of 1000 gives 650
         // m and 325$.
-        this.st_distance_incomeTotal = Mathf.FloorToInt(0.5f * ((float)this.playManager.stats_distance) * 0.65f);
-        this.st_distance_value.text = Mathf.FloorToInt((float)this.playManager.stats_distance * 0.65f).ToString() + " m.";
+        this.st_distance_incomeTotal = Mathf.FloorToInt(0.5f * this.playManager.stats_distance * 0.65f);
+        this.st_distance_value.text = Mathf.FloorToInt(this.playManager.stats_distance * 0.65f).ToString() + " m.";
 
-        this.st_overtakes_incomeTotal = Mathf.FloorToInt((float)this.playManager.stats_overtake_count * 15f);
-        this.st_overtakes_value.text = Mathf.FloorToInt((float)this.playManager.stats_overtake_count).ToString();
+        this.st_overtakes_incomeTotal = Mathf.FloorToInt(this.playManager.stats_overtake_count * 15f);
+        this.st_overtakes_value.text = Mathf.FloorToInt(this.playManager.stats_overtake_count).ToString();
 
-        this.st_jump_incomeTotal = Mathf.FloorToInt((float)this.playManager.stats_airTime * 100f);
+        this.st_jump_incomeTotal = Mathf.FloorToInt(this.playManager.stats_airTime * 100f);
         // Floored to one decimal, for example 12.79 s shows 12.7 s.
-        this.st_jump_value.text = (Mathf.FloorToInt((float)this.playManager.stats_airTime * 10f) / 10f).ToString() + " s.";
+        this.st_jump_value.text = (Mathf.FloorToInt(this.playManager.stats_airTime * 10f) / 10f).ToString() + " s.";
 
-        this.st_demolitions_incomeTotal = Mathf.FloorToInt((float)this.playManager.stats_destructions * 50f);
-        this.st_demolitions_value.text = Mathf.FloorToInt((float)this.playManager.stats_destructions).ToString();
-        Debug.Log((float)this.playManager.stats_destructions * 50f);
+        this.st_demolitions_incomeTotal = Mathf.FloorToInt(this.playManager.stats_destructions * 50f);
+        this.st_demolitions_value.text = Mathf.FloorToInt(this.playManager.stats_destructions).ToString();
+        Debug.Log(this.playManager.stats_destructions * 50f);
 
         // The amount passed to SessionManager is the total shown on screen, demolitions included.
-        int moneyIncome = Mathf.FloorToInt(this.st_distance_incomeTotal + this.st_overtakes_incomeTotal + ((float)this.playManager.stats_airTime * 100f)) + this.st_demolitions_incomeTotal;
-        SessionManager.instance.RaceStatsCompleted(moneyIncome, Mathf.FloorToInt((float)this.playManager.stats_distance * 0.65f), this.playManager.stats_overtake_count, 0, this.playManager.stats_destructions, this.playManager.stats_airTime);
+        int moneyIncome = Mathf.FloorToInt(this.st_distance_incomeTotal + this.st_overtakes_incomeTotal + (this.playManager.stats_airTime * 100f)) + this.st_demolitions_incomeTotal;
+        SessionManager.instance.RaceStatsCompleted(moneyIncome, Mathf.FloorToInt(this.playManager.stats_distance * 0.65f), this.playManager.stats_overtake_count, 0, this.playManager.stats_destructions, this.playManager.stats_airTime);
 
         for (int i = 0; i < this.gameplay_gui.Length; i++)
         {
@@ -615,8 +610,7 @@ public class GfxManager : MonoBehaviour
         }
         this.showroom_init_time = Time.time;
         // If an ad is shown, the bottom panel appears 2 s later.
-        bool flag = SessionManager.instance.AdsTryShow(true, false);
-        if (flag)
+        if (SessionManager.instance.AdsTryShow(true, false))
         {
             this.showroom_init_time += 2f;
         }
@@ -658,12 +652,12 @@ public class GfxManager : MonoBehaviour
         {
             to = 1f;
         }
-        float num = 1f;
+        float speed = 1f;
         if (to == 0f)
         {
-            num = 0.5f;
+            speed = 0.5f;
         }
-        this.basted_root.alpha = Mathf.MoveTowards(this.basted_root.alpha, to, Time.deltaTime * num);
+        this.basted_root.alpha = Mathf.MoveTowards(this.basted_root.alpha, to, Time.deltaTime * speed);
         this.basted_bar.value = this.playManager.busted_value;
         if (this.basted_root.alpha == 0f)
         {
@@ -677,84 +671,85 @@ public class GfxManager : MonoBehaviour
 
     private void SoundTrack()
     {
-        float to = 1f;
-        float to2 = 0f;
+        float music_volume = 1f;
+        float danger_volume = 0f;
         // The danger track plays when the arrest value is above 0.65 and the meter is visible, or
-        // during SUV attack mode or the intro. The to2 > 0 term is always false at this point.
-        if (this.playManager.busted_value > 0.65f && this.basted_root.alpha > 0f || this.playManager.suv_attackMode || this.intro || (to2 > 0f && this.basted_root.gameObject.activeSelf))
+        // during SUV attack mode or the intro. The danger_volume > 0 term is always false at this
+        // point.
+        if (this.playManager.busted_value > 0.65f && this.basted_root.alpha > 0f || this.playManager.suv_attackMode || this.intro || (danger_volume > 0f && this.basted_root.gameObject.activeSelf))
         {
-            to = 0f;
-            to2 = 1f;
+            music_volume = 0f;
+            danger_volume = 1f;
         }
         if (this.carPlayer.wrecked)
         {
-            to = 0f;
-            to2 = 1f;
+            music_volume = 0f;
+            danger_volume = 1f;
         }
         // The crossfade runs at 2 per second toward danger and 1 per second back toward music.
-        float num = 2f;
-        if (to2 == 0f)
+        float speed = 2f;
+        if (danger_volume == 0f)
         {
-            num = 1f;
+            speed = 1f;
         }
-        this.track_music.volume = Mathf.MoveTowards(this.track_music.volume, to, Time.deltaTime * num);
-        this.track_danger.volume = Mathf.MoveTowards(this.track_danger.volume, to2, Time.deltaTime * num);
+        this.track_music.volume = Mathf.MoveTowards(this.track_music.volume, music_volume, Time.deltaTime * speed);
+        this.track_danger.volume = Mathf.MoveTowards(this.track_danger.volume, danger_volume, Time.deltaTime * speed);
     }
 
     private void DashboardSigns()
     {
-        float num = 0f;
-        float t = 10f;
+        float green = 0f;
+        float alpha_speed = 10f;
         for (int i = 0; i < 3; i++)
         {
-            float num2 = 0f;
-            float num3 = 0f;
+            float damage_from = 0f;
+            float damage_to = 0f;
             switch (i)
             {
                 case 0:
-                    num2 = 300f;
-                    num3 = 500f;
+                    damage_from = 300f;
+                    damage_to = 500f;
                     break;
                 case 1:
-                    num2 = 500f;
-                    num3 = 700f;
+                    damage_from = 500f;
+                    damage_to = 700f;
                     break;
                 case 2:
-                    num2 = 700f;
-                    num3 = 1000f;
+                    damage_from = 700f;
+                    damage_to = 1000f;
                     break;
             }
             // Each sign has its own damage band: 300–500, 500–700 and 700–1000. Past the lower
             // bound, green drops from about 0.76 to 0 as the upper bound is reached. For example,
             // 400 on sign 0 gives about 0.38.
-            if (this.carPlayer.damage_velox > num2)
+            if (this.carPlayer.damage_velox > damage_from)
             {
-                num = GfxManager.Remap(this.carPlayer.damage_velox, num3, num2, 0f, 0.7607843f, true);
+                green = Remap(this.carPlayer.damage_velox, damage_to, damage_from, 0f, 0.7607843f, true);
                 if (this.dashboard_trg[i].alpha < 1f)
                 {
-                    this.dashboard_trg[i].alpha = Mathf.MoveTowards(this.dashboard_trg[i].alpha, 1f, Time.deltaTime * t);
+                    this.dashboard_trg[i].alpha = Mathf.MoveTowards(this.dashboard_trg[i].alpha, 1f, Time.deltaTime * alpha_speed);
                 }
                 // Red is compared but green is written, so the color is reassigned on every frame
                 // where the two differ.
-                if (this.dashboard_trg[i].color.r != num)
+                if (this.dashboard_trg[i].color.r != green)
                 {
                     Color color = this.dashboard_trg[i].color;
-                    color.g = num;
+                    color.g = green;
                     this.dashboard_trg[i].color = color;
                 }
             }
             else
             {
-                num = 0.7607843f;
+                green = 0.7607843f;
                 if (this.dashboard_trg[i].alpha > 0f)
                 {
-                    this.dashboard_trg[i].alpha = Mathf.MoveTowards(this.dashboard_trg[i].alpha, 0f, Time.deltaTime * t);
+                    this.dashboard_trg[i].alpha = Mathf.MoveTowards(this.dashboard_trg[i].alpha, 0f, Time.deltaTime * alpha_speed);
                 }
-                if (this.dashboard_trg[i].color.r != num)
+                if (this.dashboard_trg[i].color.r != green)
                 {
-                    Color color2 = this.dashboard_trg[i].color;
-                    color2.g = num;
-                    this.dashboard_trg[i].color = color2;
+                    Color color = this.dashboard_trg[i].color;
+                    color.g = green;
+                    this.dashboard_trg[i].color = color;
                 }
             }
         }
@@ -764,11 +759,11 @@ public class GfxManager : MonoBehaviour
     {
         // This is a linear map from [from1, to1] to [from2, to2]. When clamping, from2 must not be
         // greater than to2. If from1 equals to1, the division gives infinity or NaN.
-        float num = (value - from1) / (to1 - from1) * (to2 - from2) + from2;
+        float result = (value - from1) / (to1 - from1) * (to2 - from2) + from2;
         if (calmp)
         {
-            num = Mathf.Clamp(num, from2, to2);
+            result = Mathf.Clamp(result, from2, to2);
         }
-        return num;
+        return result;
     }
 }
