@@ -130,8 +130,8 @@ public class PlayManager : MonoBehaviour
 		}
 		// carId comes from the session when one exists, else the inspector value; it must index
 		// carPlayer_prfb.
-		GameObject gameObject = Object.Instantiate(carPlayer_prfb[carId], Vector3.zero, Quaternion.identity) as GameObject;
-		palyer_car = gameObject.GetComponent<CarPlayer>();
+		GameObject car_obj = Object.Instantiate(carPlayer_prfb[carId], Vector3.zero, Quaternion.identity) as GameObject;
+		palyer_car = car_obj.GetComponent<CarPlayer>();
 		palyer_car.transform.parent = trfficRoot;
 		carCamera.target = palyer_car.transform;
 		carCamera.car_player = palyer_car;
@@ -153,10 +153,9 @@ public class PlayManager : MonoBehaviour
 		// Replaces the array sized just above; the pool becomes every rObstacle under the root,
 		// including nested ones.
 		obstacle_pool = obstacle_root.GetComponentsInChildren<rObstacle>();
-		rObstacle[] array = obstacle_pool;
-		foreach (rObstacle rObstacle2 in array)
+		foreach (rObstacle obstacle in obstacle_pool)
 		{
-			rObstacle2.gameObject.SetActive(false);
+			obstacle.gameObject.SetActive(false);
 		}
 		// Runs before the start offset is applied; stats_distance is 0 here, so no obstacles are
 		// placed in the first zone.
@@ -172,24 +171,23 @@ public class PlayManager : MonoBehaviour
 
 	private void Update()
 	{
-		float deltaTime = Time.deltaTime;
-		float num = palyer_car.transform.position.z - last_player_pos;
+		float moved = palyer_car.transform.position.z - last_player_pos;
 		if (!palyer_car.wrecked && !intro_mode)
 		{
-			st_leveltime += deltaTime;
+			st_leveltime += Time.deltaTime;
 		}
-		road_tramplinBig_distance += num;
+		road_tramplinBig_distance += moved;
 		// A jump over 10 units in one frame is treated as a teleport and not counted;
 		// road_tramplinBig_distance above still takes it.
-		if (Mathf.Abs(num) > 10f)
+		if (Mathf.Abs(moved) > 10f)
 		{
-			num = 0f;
+			moved = 0f;
 		}
 		if (!intro_mode)
 		{
-			stats_distance += num;
+			stats_distance += moved;
 		}
-		flow_passed += num;
+		flow_passed += moved;
 		last_player_pos = palyer_car.transform.position.z;
 		if (!palyer_car.wrecked)
 		{
@@ -252,9 +250,9 @@ public class PlayManager : MonoBehaviour
 				stats_airTime_single += Time.deltaTime;
 				// The HUD shows 1$ per hundredth of a second in the air, for example 1.5 s gives
 				// +150$.
-				int num2 = Mathf.FloorToInt(stats_airTime_single * 100f);
+				int bonus = Mathf.FloorToInt(stats_airTime_single * 100f);
 				palyer_car.NosFill(Time.deltaTime * 0.3f);
-				gfxManager.AddHudLable(2, 0, "+" + num2 + "$");
+				gfxManager.AddHudLable(2, 0, "+" + bonus + "$");
 			}
 			else if (stats_airTime_single > 0f)
 			{
@@ -305,8 +303,7 @@ public class PlayManager : MonoBehaviour
 		if (!palyer_car.wrecked && !(speed < 20f))
 		{
 			stats_overtake_count++;
-			int num = 15;
-			gfxManager.AddHudLable(1, side, "+" + num + "$");
+			gfxManager.AddHudLable(1, side, "+15$");
 			palyer_car.NosFill(0.05f);
 		}
 	}
@@ -317,8 +314,7 @@ public class PlayManager : MonoBehaviour
 		{
 			palyer_car.NosFill(0.3f);
 			stats_destructions++;
-			int num = 50;
-			gfxManager.AddHudLable(1, side, "+" + num + "$");
+			gfxManager.AddHudLable(1, side, "+50$");
 		}
 	}
 
@@ -359,127 +355,125 @@ public class PlayManager : MonoBehaviour
 
 	private void PlaceObstacles()
 	{
-		float z = road_zone_current.section_end.position.z;
-		float z2 = road_zone_current.section_begin.position.z;
+		float end_z = road_zone_current.section_end.position.z;
+		float begin_z = road_zone_current.section_begin.position.z;
 		// The first 84 units after section_begin are kept free; budget is usable length times
 		// density.
-		float num = z - (z2 + 84f);
+		float free_length = end_z - (begin_z + RoadZone.road_section_lenght);
 		float obstacles_density = road_zone_current.obstacles_density;
-		float num2 = num * obstacles_density;
-		float num3 = 0f;
-		float num4 = road_zone_current.section_begin.position.z + 84f;
-		float num5 = 0f;
-		int num6 = 0;
-		int num7 = 0;
-		bool flag = false;
-		while (num2 > 0f && !flag)
+		float budget = free_length * obstacles_density;
+		float last_length = 0f;
+		float last_start = road_zone_current.section_begin.position.z + RoadZone.road_section_lenght;
+		float spacing = 0f;
+		int last_line = 0;
+		int placed = 0;
+		bool done = false;
+		while (budget > 0f && !done)
 		{
-			rObstacle rObstacle2 = Obstacle_from_pool(false);
-			if (rObstacle2 != null)
+			rObstacle obstacle = Obstacle_from_pool(false);
+			if (obstacle != null)
 			{
 				for (int i = 0; i < obstacle_road.Length; i++)
 				{
 					if (obstacle_road[i] == null)
 					{
-						obstacle_road[i] = rObstacle2;
+						obstacle_road[i] = obstacle;
 						break;
 					}
 				}
-				if (num7 == 0)
+				if (placed == 0)
 				{
 					// The first obstacle sits 60 past the start, later ones 30 to 50 after the
 					// previous obstacle's end.
-					num5 = 60f;
+					spacing = 60f;
 				}
 				else
 				{
-					num5 = Random.Range(30f, 50f);
+					spacing = Random.Range(30f, 50f);
 				}
-				float num8 = num4 + num3 + num5;
-				float num9 = rObstacle2.p1.position.z - rObstacle2.p0.position.z;
-				bool flag2 = true;
+				float start = last_start + last_length + spacing;
+				float length = obstacle.p1.position.z - obstacle.p0.position.z;
+				bool free = true;
 				for (int j = 0; j < road_zone_current.noObstacle_p0.Length; j++)
 				{
-					float num10 = num8;
-					float num11 = num8 + num9;
-					float z3 = road_zone_current.noObstacle_p0[j].position.z;
-					float z4 = road_zone_current.noObstacle_p1[j].position.z;
+					float span_begin = road_zone_current.noObstacle_p0[j].position.z;
+					float span_end = road_zone_current.noObstacle_p1[j].position.z;
 					// On overlap with a no-obstacle span the slot is skipped but the drawn
 					// obstacle is not returned to the pool; lane 3 is then marked as used.
-					if (z3 < num11 && z4 > num10)
+					if (span_begin < start + length && span_end > start)
 					{
-						num6 = 3;
-						num3 = num9;
-						num4 = num8;
-						num7++;
-						num2 -= num9;
-						flag2 = false;
+						last_line = 3;
+						last_length = length;
+						last_start = start;
+						placed++;
+						budget -= length;
+						free = false;
 						break;
 					}
 				}
-				if (flag2)
+				if (free)
 				{
-					if (num8 + num9 < road_zone_current.section_end.position.z)
+					if (start + length < road_zone_current.section_end.position.z)
 					{
-						int num12 = 0;
+						int line = 0;
 						// Up to 10 draws avoid the previous and the reserved lane; after 10 misses
 						// the last draw is kept anyway.
 						for (int k = 0; k < 10; k++)
 						{
-							num12 = Random.Range(0, 4);
-							if (num12 != num6 && num12 != road_zone_current.reserved_line)
+							line = Random.Range(0, 4);
+							if (line != last_line && line != road_zone_current.reserved_line)
 							{
 								break;
 							}
 						}
-						num6 = num12;
-						num3 = num9;
-						num4 = num8;
-						num7++;
-						num2 -= num9;
-						Vector3 position = new Vector3(roadManager.road_lines[num12], 0f, num8);
-						rObstacle2.transform.position = position;
-						rObstacle2.Prepare();
-						rObstacle2.gameObject.SetActive(true);
-						roadManager.RoadObstaclesAdd(rObstacle2.p0.position.z, rObstacle2.p1.position.z, rObstacle2.safe_zone_wight, num12);
+						last_line = line;
+						last_length = length;
+						last_start = start;
+						placed++;
+						budget -= length;
+						Vector3 position = new Vector3(roadManager.road_lines[line], 0f, start);
+						obstacle.transform.position = position;
+						obstacle.Prepare();
+						obstacle.gameObject.SetActive(true);
+						roadManager.RoadObstaclesAdd(obstacle.p0.position.z, obstacle.p1.position.z, obstacle.safe_zone_wight, line);
 					}
 					else
 					{
 						// Stops once an obstacle would pass section_end.
-						flag = true;
+						done = true;
 					}
 				}
 			}
 			else
 			{
-				flag = true;
+				done = true;
 			}
 		}
 	}
 
 	private rObstacle Obstacle_from_pool(bool tramplin_big)
 	{
-		int num = -1;
+		int index = -1;
 		// The search starts at a random slot and wraps once, so every slot is checked; null is
 		// returned when none fits.
-		int num2 = Random.Range(0, obstacle_pool.Length);
-		rObstacle rObstacle2 = null;
+		int start = Random.Range(0, obstacle_pool.Length);
+		rObstacle obstacle = null;
 		for (int i = 0; i < obstacle_pool.Length; i++)
 		{
-			// Resets the base so num2 + i wraps to index 0.
-			if (num2 + i == obstacle_pool.Length)
+			// Resets the base so start + i wraps to index 0.
+			if (start + i == obstacle_pool.Length)
 			{
-				num2 = -i;
+				start = -i;
 			}
-			if (obstacle_pool[num2 + i] != null && (!obstacle_pool[num2 + i].tramplin_big || !road_zone_current.tramplin_limit) && ((tramplin_big && obstacle_pool[num2 + i].tramplin_big) || !tramplin_big || road_zone_current.tramplin_limit))
+			if (obstacle_pool[start + i] != null && (!obstacle_pool[start + i].tramplin_big || !road_zone_current.tramplin_limit) && ((tramplin_big && obstacle_pool[start + i].tramplin_big) || !tramplin_big || road_zone_current.tramplin_limit))
 			{
-				num = num2 + i;
-				rObstacle2 = obstacle_pool[num];
-				obstacle_pool[num] = null;
+				index = start + i;
+				obstacle = obstacle_pool[index];
+				obstacle_pool[index] = null;
 				break;
 			}
 		}
-		return rObstacle2;
+		return obstacle;
 	}
 
 	public void OnButtonPause()
@@ -529,11 +523,11 @@ public class PlayManager : MonoBehaviour
 	{
 		// Linear map; for example 55 from 70..40 onto -0.7..0 gives -0.35. Clamping assumes from2
 		// <= to2.
-		float num = (value - from1) / (to1 - from1) * (to2 - from2) + from2;
+		float result = (value - from1) / (to1 - from1) * (to2 - from2) + from2;
 		if (calmp)
 		{
-			num = Mathf.Clamp(num, from2, to2);
+			result = Mathf.Clamp(result, from2, to2);
 		}
-		return num;
+		return result;
 	}
 }

@@ -9,7 +9,7 @@ public class RoadZone : MonoBehaviour {
   private float obstacles_max_z;
 
   private const float road_wight = 16f;
-  private const float road_section_lenght = 84f;
+  public const float road_section_lenght = 84f;
 
 	public int reserved_line = -1;
 
