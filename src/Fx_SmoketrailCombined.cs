@@ -29,12 +29,12 @@ public class Fx_SmoketrailCombined : MonoBehaviour
         // with both intervals at 0.1 a puff is emitted at most every 0.1 s.
         if (Time.time >= this.nextEmitTime)
         {
-            float minEnergy = UnityEngine.Random.Range(this.pEnergyMin, this.pEnergyMax);
+            float energy = UnityEngine.Random.Range(this.pEnergyMin, this.pEnergyMax);
             float size = UnityEngine.Random.Range(this.pSizeMin, this.pSizeMax);
             // The next emit time is set from the current time, not the previous target, so a late
             // tick delays every later puff instead of bunching them up.
             this.nextEmitTime = UnityEngine.Random.Range(this.minEmitIntervals, this.maxEmitIntervals) + Time.time;
-            this.emitter.Emit(base.transform.position, this.pVelosity, size, minEnergy, this.pColor);
+            this.emitter.Emit(transform.position, this.pVelosity, size, energy, this.pColor);
         }
     }
 }

@@ -13,7 +13,7 @@ public class MenuGarage : MonoBehaviour
     private void Start()
     {
         // MenuShared must be on the same GameObject.
-        this.menuShared = base.GetComponent<MenuShared>();
+        this.menuShared = GetComponent<MenuShared>();
         this.home_rot = this.orbit.cam_dummy.rotation;
     }
 

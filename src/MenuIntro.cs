@@ -29,7 +29,7 @@ public class MenuIntro : MonoBehaviour
     private void Start()
     {
         // MenuShared must be on the same GameObject.
-        this.menuShared = base.GetComponent<MenuShared>();
+        this.menuShared = GetComponent<MenuShared>();
     }
 
     public void OnButtonRace()

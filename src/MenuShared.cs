@@ -6,7 +6,7 @@ public class MenuShared : MonoBehaviour
 
     public Fx_FadeSprite fade_screen;
 
-    public MenuShared.MenuState menuState;
+    public MenuState menuState;
 
     public float intro_speed = 1f;
 
@@ -29,23 +29,23 @@ public class MenuShared : MonoBehaviour
     {
         // The handler ignores its argument and acts on menuState. When the state is NONE, which is
         // the case after the opening fade-in, nothing happens.
-        if (this.menuState == MenuShared.MenuState.GoRace)
+        if (this.menuState == MenuState.GoRace)
         {
             this.load_lable.SetActive(true);
             // The loading label is shown before the synchronous load, which blocks until the scene
             // is ready.
             Application.LoadLevel("menu_garage");
         }
-        if (this.menuState == MenuShared.MenuState.StartRace)
+        if (this.menuState == MenuState.StartRace)
         {
             this.load_lable.SetActive(true);
             Application.LoadLevel("higtway_nevada");
         }
-        if (this.menuState == MenuShared.MenuState.GoBack)
+        if (this.menuState == MenuState.GoBack)
         {
             Application.LoadLevel("menu_intro");
         }
-        if (this.menuState == MenuShared.MenuState.ExitApp)
+        if (this.menuState == MenuState.ExitApp)
         {
             Application.Quit();
         }

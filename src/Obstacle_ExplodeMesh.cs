@@ -37,21 +37,21 @@ public class Obstacle_ExplodeMesh : MonoBehaviour
 	private void Awake()
 	{
 		// Captured once in Awake so every re-enable returns the prop to its placed pose.
-		initial_pos = base.transform.localPosition;
-		initial_rot = base.transform.rotation;
+		initial_pos = transform.localPosition;
+		initial_rot = transform.rotation;
 	}
 
 	private void OnEnable()
 	{
-		base.transform.localPosition = initial_pos;
-		base.transform.localScale = Vector3.one;
-		base.transform.rotation = initial_rot;
-		base.rigidbody.velocity = Vector3.zero;
-		base.rigidbody.angularVelocity = Vector3.zero;
+		transform.localPosition = initial_pos;
+		transform.localScale = Vector3.one;
+		transform.rotation = initial_rot;
+		rigidbody.velocity = Vector3.zero;
+		rigidbody.angularVelocity = Vector3.zero;
 		dmg_time = 0f;
 		dmg = false;
 		// Re-enabled here because a hit disables the collider to stop repeated hits.
-		base.collider.enabled = true;
+		collider.enabled = true;
 	}
 
 	private void OnCollisionEnter(Collision other)
@@ -60,9 +60,9 @@ public class Obstacle_ExplodeMesh : MonoBehaviour
 		{
 			dmg = true;
 			FxSmoke();
-			base.collider.enabled = false;
+			collider.enabled = false;
 			// Inherits the hitter's velocity so the fragment travels with the car while shrinking.
-			base.rigidbody.velocity = other.rigidbody.velocity;
+			rigidbody.velocity = other.rigidbody.velocity;
 		}
 	}
 
@@ -71,16 +71,16 @@ public class Obstacle_ExplodeMesh : MonoBehaviour
 		if (dmg)
 		{
 			dmg_time += Time.deltaTime;
-			Vector3 localScale = base.transform.localScale;
+			Vector3 localScale = transform.localScale;
 			// At 15 units per second a unit scale reaches zero in about 0.07 s, well before the
 			// 0.3 s delay ends.
 			localScale = Vector3.MoveTowards(localScale, Vector3.zero, Time.deltaTime * 15f);
-			base.transform.localScale = localScale;
+			transform.localScale = localScale;
 		}
 		// dmg_time only grows while dmg is set, so an untouched prop never deactivates here.
 		if (dmg_time > delay_time)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 
@@ -90,13 +90,13 @@ public class Obstacle_ExplodeMesh : MonoBehaviour
 		{
 			float pEnergy = Random.Range(pEnergyMin, pEnergyMax);
 			float pSize = Random.Range(pSizeMin, pSizeMax);
-			Vector3 zero = Vector3.zero;
+			Vector3 spread = Vector3.zero;
 			// Each puff is offset by up to radius on every axis, a cube around position plus
 			// offset.
-			zero.x = Random.Range(0f - radius, radius);
-			zero.y = Random.Range(0f - radius, radius);
-			zero.z = Random.Range(0f - radius, radius);
-			playManager.fx_obstacle_explodeSmoke.Emit(base.transform.position + offset + zero, pVelosity, pSize, pEnergy, pColor);
+			spread.x = Random.Range(-radius, radius);
+			spread.y = Random.Range(-radius, radius);
+			spread.z = Random.Range(-radius, radius);
+			playManager.fx_obstacle_explodeSmoke.Emit(transform.position + offset + spread, pVelosity, pSize, pEnergy, pColor);
 		}
 	}
 }

@@ -41,7 +41,7 @@ public class Obstacle_gasPump : MonoBehaviour
 		if (Random.Range(0, 100) < chance)
 		{
 			impact_countdown = 0.5f;
-			base.collider.enabled = true;
+			collider.enabled = true;
 			mesh.gameObject.SetActive(true);
 			rigid.transform.localPosition = Vector3.zero;
 			rigid.transform.localRotation = Quaternion.identity;
@@ -51,7 +51,7 @@ public class Obstacle_gasPump : MonoBehaviour
 		}
 		else
 		{
-			base.collider.enabled = false;
+			collider.enabled = false;
 			mesh.gameObject.SetActive(false);
 		}
 	}
@@ -74,7 +74,7 @@ public class Obstacle_gasPump : MonoBehaviour
 		int side = 1;
 		// side is -1 when the player passes on the right of the pump, 1 otherwise; it picks the
 		// HUD label side.
-		if (playManager.palyer_car.transform.position.x > base.transform.position.x)
+		if (playManager.palyer_car.transform.position.x > transform.position.x)
 		{
 			side = -side;
 		}

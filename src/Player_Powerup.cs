@@ -9,7 +9,7 @@ public class Player_Powerup : MonoBehaviour
 			// Needs a scene object named "_System" carrying PlayManager.
 			CarPlayer carPlayer = GameObject.Find("_System").GetComponent<PlayManager>().palyer_car;
 			carPlayer.Repair();
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }

@@ -21,12 +21,12 @@ public class RFC_Manager : TNBehaviour
 	private void Awake()
 	{
 		// A duplicate from a reloaded scene destroys itself so only the first instance lives.
-		if ((bool)instance)
+		if (instance)
 		{
-			Object.DestroyImmediate(base.gameObject);
+			Object.DestroyImmediate(gameObject);
 			return;
 		}
-		Object.DontDestroyOnLoad(base.gameObject);
+		Object.DontDestroyOnLoad(gameObject);
 		instance = this;
 	}
 

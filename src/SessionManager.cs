@@ -53,12 +53,12 @@ public class SessionManager : MonoBehaviour
 
 	private void Awake()
 	{
-		if ((bool)instance)
+		if (instance)
 		{
-			Object.DestroyImmediate(base.gameObject);
+			Object.DestroyImmediate(gameObject);
 			return;
 		}
-		Object.DontDestroyOnLoad(base.gameObject);
+		Object.DontDestroyOnLoad(gameObject);
 		instance = this;
 		ads_last_time = Time.time;
 		money = PlayerPrefs.GetInt("money");
