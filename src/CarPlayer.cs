@@ -497,12 +497,12 @@ public class CarPlayer : MonoBehaviour {
 
         if (other.tag == "trigget_overtake")
         {
-            tCar cop = other.transform.parent.GetComponent<tCar>();
-            if (!cop.overtaked)
+            tCar tcar = other.transform.parent.GetComponent<tCar>();
+            if (!tcar.overtaked)
             {
                 
-                cop.OnOvertaked();
-                float car_wight = cop.car_wight;
+                tcar.OnOvertaked();
+                float car_wight = tcar.car_wight;
 
                 float dist = other.transform.parent.localPosition.x - transform.localPosition.x;
                 float dist_abs;

@@ -90,8 +90,6 @@ public class TrafficGenerator : MonoBehaviour {
         
         
         Vector2[] dPoint        = new Vector2[2];
-        int dPoint_alphaP       = 0;
-        int dPoint_alphaN       = 0;
         
         int rLine_from          = Random.Range(0,rLine_c.Length);
         int rLine_to            = Random.Range(0,rLine_c.Length);
@@ -135,7 +133,7 @@ public class TrafficGenerator : MonoBehaviour {
                 tCar tcar_pfb = tCarPack1[Random.Range(0,tCarPack1.Length)];
                 if((tcar_trg_pos+tcar_pfb.car_lenght)<zLinePos_max[road_lane]){
                     
-                    GameObject tcarObj = (GameObject) Instantiate((GameObject)tcar_pfb.gameObject,Vector3.zero,Quaternion.identity);
+                    GameObject tcarObj = (GameObject) Instantiate(tcar_pfb.gameObject,Vector3.zero,Quaternion.identity);
                     
                     
                     tcarObj.transform.parent    = traffic_root;

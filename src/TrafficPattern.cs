@@ -72,23 +72,23 @@ public class TrafficPattern : MonoBehaviour {
                 Vector3 cube_position_y = t_box[i].transform.position;
                 cube_position_y.y       += (cube_scale.y/2f);
                 
-                int new_handler=0;
+                int new_line=0;
                 // Same 1.75 lane threshold as GenPattern, so the ghost matches the lane the car
                 // will take.
                 if(cube_position.x>(roadmaneger.road_lines[0]+1.75f)){
-                    new_handler=1;
+                    new_line=1;
                 }
                 if(cube_position.x>(roadmaneger.road_lines[1]+1.75f)){
-                    new_handler=2;
+                    new_line=2;
                 }
                 if(cube_position.x>(roadmaneger.road_lines[2]+1.75f)){
-                    new_handler=3;
+                    new_line=3;
                 }
                 
                 // A target lane past the last keeps the ghost at the box's own x; negative targets
                 // are not checked.
-                if((new_handler + t_box[i].reloc_line) < roadmaneger.road_lines.Length){
-                    cube_position_y.x = roadmaneger.road_lines[new_handler+t_box[i].reloc_line];
+                if((new_line + t_box[i].reloc_line) < roadmaneger.road_lines.Length){
+                    cube_position_y.x = roadmaneger.road_lines[new_line+t_box[i].reloc_line];
                 }
                 
                 

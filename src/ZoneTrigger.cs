@@ -7,7 +7,7 @@ public class ZoneTrigger : MonoBehaviour {
 	private PlayManager playManager;
 
 	void Start () {
-		playManager=GameObject.Find("_System").GetComponent<PlayManager>() as PlayManager;
+		playManager=GameObject.Find("_System").GetComponent<PlayManager>();
 	}
 
 	/// <summary>

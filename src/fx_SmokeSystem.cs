@@ -8,6 +8,6 @@ public class fx_SmokeSystem : MonoBehaviour {
 	public ZoneActivator zone_activator;
 
 	void Start () {
-		zone_activator.AddParticleEmitter(transform.GetComponent<ParticleSystem>() as ParticleSystem);	
+		zone_activator.AddParticleEmitter(transform.GetComponent<ParticleSystem>());	
 	}
 }

@@ -358,7 +358,7 @@ public class tCar : MonoBehaviour {
 			return;
 		}
 
-		float ddd=Time.fixedDeltaTime;
+		float time=Time.fixedDeltaTime;
 
 		speed_forward=rigidbody.velocity.z;
 		speed_sideways=rigidbody.velocity.x;
@@ -372,7 +372,7 @@ public class tCar : MonoBehaviour {
 			}
 
 			if(speed_forward<speed_forward_trg-speed_forward_penalty){
-				rigidbody.AddForce(Vector3.forward*force_forward*ddd,ForceMode.Acceleration);
+				rigidbody.AddForce(Vector3.forward*force_forward*time,ForceMode.Acceleration);
 			}
 		}else{
 			rigidbody.drag=2;
@@ -401,7 +401,7 @@ public class tCar : MonoBehaviour {
 
 			if(Mathf.Abs(speed_sideways)<speed_sideways_trg)
 			{
-				rigidbody.AddForce(_reloc_force*force_reloc*_tustCoeff*ddd,ForceMode.Acceleration);
+				rigidbody.AddForce(_reloc_force*force_reloc*_tustCoeff*time,ForceMode.Acceleration);
 			}
 
 			// Within 0.4 of the target lane the change ends and avoidance rearms.
@@ -418,7 +418,7 @@ public class tCar : MonoBehaviour {
 			// A blocked change has its sideways drift damped instead of pushed.
 			if(relocating && !reloc_clear && Mathf.Abs(speed_sideways)>0.1f){
 				float _counter=speed_sideways*500;
-				rigidbody.AddForce(Vector3.left*_counter*ddd,ForceMode.Acceleration);
+				rigidbody.AddForce(Vector3.left*_counter*time,ForceMode.Acceleration);
 			}
 		}
 	}

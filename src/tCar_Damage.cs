@@ -215,7 +215,7 @@ public class tCar_Damage : MonoBehaviour
 		Vector3 dragPositionSum = Vector3.zero;
 		Vector3 dragVelocityVecSum = Vector3.zero;
 
-		float impactMinSpeglocal = impactMinSpeed * impactMinSpeed;
+		float sqrImpactMinSpeed = impactMinSpeed * impactMinSpeed;
 
 		foreach (ContactPoint p in col.contacts) {
 			Collider myCollider    = p.thisCollider;
@@ -247,7 +247,7 @@ public class tCar_Damage : MonoBehaviour
 				// a fast enough relative velocity counts as an impact even when the angle is
 				// shallow.
 				if (contactNormalSpeed < -impactThreeshold ||
-				    (forceImpact && col.relativeVelocity.sqrMagnitude > impactMinSpeglocal))
+				    (forceImpact && col.relativeVelocity.sqrMagnitude > sqrImpactMinSpeed))
 				{
 					contactCount++;
 					contactPositionSum += p.point;
