@@ -353,7 +353,7 @@ public static class Levels
         Pattern(tmod.t_pattern_root.transform, "pattern_zigzag", rm, new[] { 0, 0, 1, 15, 2, 30, 3, 45 }, -1);
         Pattern(tmod.t_pattern_root.transform, "pattern_trucks", rm, new[] { 1, 0, 3, 10, 2, 25 }, 0);
 
-        // Other traffic generators (J22), inactive: OtherTraffic switches one on.
+        // Other traffic generators, inactive: OtherTraffic switches one on.
         var flow = Off(Obj("TrafficFlow", traffic)).AddComponent<TrafficFlow>();
         flow.traffic_root = traffic; flow.rLine_c = (float[])Lanes.Clone();
         flow.tcar_offcet_min = 10f; flow.tcar_offcet_max = 25f;
@@ -376,7 +376,7 @@ public static class Levels
         Hud(pm, gfx, camGo.GetComponent<Camera>(), world, introCops);
     }
 
-    // J22, once the race is built: hands TrafficFlow ("flow", lane queues) or TrafficGenerator ("walls",
+    // Once the race is built: hands TrafficFlow ("flow", lane queues) or TrafficGenerator ("walls",
     // car walls) the car PlayManager created and switches it on.
     public static MonoBehaviour OtherTraffic(string kind)
     {

@@ -30,7 +30,7 @@ public class MenuTests
         return Gizmos.drawn.Exists(s => s.kind == kind && (s.center - center).magnitude < 0.01f);
     }
 
-    [Fact] // J1: the intro fades in; Race fades, shows the loading label and loads the garage; Exit fades and quits; second presses ignored; a fade calls back once.
+    [Fact] // The intro fades in; Race fades, shows the loading label and loads the garage; Exit fades and quits; second presses ignored; a fade calls back once.
     public void IntroMenu()
     {
         Game.Load(0);
@@ -73,7 +73,7 @@ public class MenuTests
         Assert.Equal(0, Application.loadedLevel);
     }
 
-    [Fact] // J2 (and issue 8 item 4): the stats screen shows the session's totals and bests, jump times with one decimal; back goes home.
+    [Fact] // The stats screen shows the session's totals and bests, jump times with one decimal; back goes home.
     public void StatsScreen()
     {
         Game.Load(0);
@@ -93,7 +93,7 @@ public class MenuTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J3: the server's reply sets the three ad settings and the client disconnects; a reloaded menu keeps one RFC_Manager; no server applies nothing.
+    [Fact] // The server's reply sets the three ad settings and the client disconnects; a reloaded menu keeps one RFC_Manager; no server applies nothing.
     public void AdSettings()
     {
         var srv = new Server(0, 33f, 44f, 0f);
@@ -125,7 +125,7 @@ public class MenuTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J4 (and issue 8 item 7): the garage fades in; a drag orbits with inertia; a pinch zooms once; Car picks the next car from the home view; Race and Back load, a second press ignored.
+    [Fact] // The garage fades in; a drag orbits with inertia; a pinch zooms once; Car picks the next car from the home view; Race and Back load, a second press ignored.
     public void Garage()
     {
         Game.Load(1);
@@ -195,7 +195,7 @@ public class MenuTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J23: screen size adapt, anim_pos, anim_scale ping-pong, misc_rotate (on past 90 degrees), misc_move and gui_misc's Reload in the race level.
+    [Fact] // Screen size adapt, anim_pos, anim_scale ping-pong, misc_rotate (on past 90 degrees), misc_move and gui_misc's Reload in the race level.
     public void SmallBehaviours()
     {
         Screen.width = 800;
@@ -225,7 +225,7 @@ public class MenuTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J24: PathPoints, RoadZone, rObstacle, TrafficPattern and ZoneTrigger draw their shapes where they stand.
+    [Fact] // PathPoints, RoadZone, rObstacle, TrafficPattern and ZoneTrigger draw their shapes where they stand.
     public void EditorGizmos()
     {
         Game.Race(1);

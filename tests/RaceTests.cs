@@ -45,7 +45,7 @@ public class RaceTests
         return UnityEngine.Object.FindObjectsOfType<UI_SpawnAtPos>();
     }
 
-    [Fact] // J5: the selected car starts with its tuning (defaults without a session); the intro runs, then distance and time count.
+    [Fact] // The selected car starts with its tuning (defaults without a session); the intro runs, then distance and time count.
     public void StartAndIntro()
     {
         Game.Load(1);
@@ -93,7 +93,7 @@ public class RaceTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J6: brake lays skids and lowers the projector; accel/NOS speed up (NOS drains, pitch drops at a gear change); tilt steers, the camera dollies, the border scrapes.
+    [Fact] // Brake lays skids and lowers the projector; accel/NOS speed up (NOS drains, pitch drops at a gear change); tilt steers, the camera dollies, the border scrapes.
     public void Driving()
     {
         PlayManager pm = Intro();
@@ -138,7 +138,7 @@ public class RaceTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J14: driving slowly fills the busted meter (bar and danger music show), driving fast drains it, a full meter busts the car.
+    [Fact] // Driving slowly fills the busted meter (bar and danger music show), driving fast drains it, a full meter busts the car.
     public void Busted()
     {
         PlayManager pm = Intro();
@@ -192,7 +192,7 @@ public class RaceTests
         Assert.InRange(pm.busted_gravity, 1.45f, 1.47f);
     }
 
-    [Fact] // J15: a hit adds damage and smoke; a violent one explodes, dents the hood, detaches the camera and shows the broken dashboard.
+    [Fact] // A hit adds damage and smoke; a violent one explodes, dents the hood, detaches the camera and shows the broken dashboard.
     public void DamageAndWreck()
     {
         PlayManager pm = Intro();
@@ -243,7 +243,7 @@ public class RaceTests
         Assert.False(cp.fx_engineExplosion.activeSelf);
     }
 
-    [Fact] // J16: lifted off the road, the car shows a growing centre label that follows the centre anchor (slip 2), refills NOS, and adds the time on landing.
+    [Fact] // Lifted off the road, the car shows a growing centre label that follows the centre anchor, refills NOS, and adds the time on landing.
     public void AirTime()
     {
         PlayManager pm = Intro();
@@ -269,7 +269,7 @@ public class RaceTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J17: after a wreck the showroom opens, incomes count up, the session gets the shown total (slip 3) and keeps totals and bests; jump time has one decimal (slip 4); an ad delays the bottom panel.
+    [Fact] // After a wreck the showroom opens, incomes count up, the session gets the shown total and keeps totals and bests; jump time has one decimal; an ad delays the bottom panel.
     public void Results()
     {
         PlayManager pm = Intro();
@@ -313,7 +313,7 @@ public class RaceTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J18: pause stops the race, resume goes on; from the pause screen retry reloads the race and exit loads the garage and shows the forced ad.
+    [Fact] // Pause stops the race, resume goes on; from the pause screen retry reloads the race and exit loads the garage and shows the forced ad.
     public void PauseRetryExit()
     {
         PlayManager pm = Intro();
@@ -351,7 +351,7 @@ public class RaceTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J20: distance digits with 'o' for zero, NOS gauge, damage signs, bonus labels at the L and R anchors (slip 1), brake flares on their lights.
+    [Fact] // Distance digits with 'o' for zero, NOS gauge, damage signs, bonus labels at the L and R anchors, brake flares on their lights.
     public void Hud()
     {
         PlayManager pm = Intro();

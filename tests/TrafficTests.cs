@@ -29,7 +29,7 @@ public class TrafficTests
 
     static int Lane(float x) { return System.Array.FindIndex(Levels.Lanes, l => Mathf.Abs(l - x) < 0.05f); }
 
-    [Fact] // J9: a car holds its speed, changes lane with its indicator (down to lane 0 too), steers around an obstacle (sideways speed capped leftwards too); a car closing in brakes with brake lights, for the nearest of its rays' hits
+    [Fact] // A car holds its speed, changes lane with its indicator (down to lane 0 too), steers around an obstacle (sideways speed capped leftwards too); a car closing in brakes with brake lights, for the nearest of its rays' hits
     public void TrafficCarDrives()
     {
         var rm = Calm().roadManager;
@@ -65,7 +65,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J9: pushed by the player a car stops with hazards, is dented, dissolves after 2 s, and is mended on reuse
+    [Fact] // Pushed by the player a car stops with hazards, is dented, dissolves after 2 s, and is mended on reuse
     public void TrafficCarCrash()
     {
         var pm = Calm();
@@ -86,7 +86,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J10: passing a car close and fast counts, shows +15$ at its side and fills NOS; passing a cop counts too
+    [Fact] // Passing a car close and fast counts, shows +15$ at its side and fills NOS; passing a cop counts too
     public void Overtakes()
     {
         var pm = Calm();
@@ -112,7 +112,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J7: map traffic fills the lanes at the activation horizon as the player drives; cars past the horizons go back to the pool
+    [Fact] // Map traffic fills the lanes at the activation horizon as the player drives; cars past the horizons go back to the pool
     public void MapTraffic()
     {
         var pm = Game.Race(1);
@@ -138,7 +138,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J8 (issue 7): map traffic, then one pattern's cars at its tBox lanes and offsets, then map traffic again
+    [Fact] // Map traffic, then one pattern's cars at its tBox lanes and offsets, then map traffic again
     public void PatternTraffic()
     {
         var pm = Game.Race(1);
@@ -166,7 +166,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J11: the player hitting a zone's end trigger moves on to the next zone: traffic and skid marks shift, station pumps are readied, obstacles placed and handed to RoadManager
+    [Fact] // The player hitting a zone's end trigger moves on to the next zone: traffic and skid marks shift, station pumps are readied, obstacles placed and handed to RoadManager
     public void RoadZoneSwitch()
     {
         var pm = Calm();
@@ -196,7 +196,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J12 (issue 8 item 6): a gas pump pays +50$, shakes and explodes; props shrink to smoke and come back; the repair power-up mends; chance 0 never spawns a pump, 100 always
+    [Fact] // A gas pump pays +50$, shakes and explodes; props shrink to smoke and come back; the repair power-up mends; chance 0 never spawns a pump, 100 always
     public void RoadsideObjects()
     {
         var pm = Calm();
@@ -241,7 +241,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J13: eleven wrecked cars start police mode: cops spawn on the emptied road in the player's lane and chase, the HUD flashes, it ends after suv_timePeriod, a cop stops on contact
+    [Fact] // Eleven wrecked cars start police mode: cops spawn on the emptied road in the player's lane and chase, the HUD flashes, it ends after suv_timePeriod, a cop stops on contact
     public void PoliceMode()
     {
         var pm = Game.Race(1);
@@ -280,7 +280,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J19: trigger_fade fades the sun to its preset and back, trigger_fadetop fades the top sprite until every channel reaches its preset, trigger_campath sets the camera's dolly offset
+    [Fact] // trigger_fade fades the sun to its preset and back, trigger_fadetop fades the top sprite until every channel reaches its preset, trigger_campath sets the camera's dolly offset
     public void ColourTriggers()
     {
         var pm = Calm();
@@ -306,7 +306,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J21: the smoke trail puffs at its spot, the exhaust smoke moves with a zone shift, cop sirens alternate red and blue
+    [Fact] // The smoke trail puffs at its spot, the exhaust smoke moves with a zone shift, cop sirens alternate red and blue
     public void Effects()
     {
         var pm = Game.Race(1);
@@ -338,7 +338,7 @@ public class TrafficTests
         Assert.Equal(0, Engine.errors);
     }
 
-    [Fact] // J22 (issue 8 item 8): TrafficFlow queues pooled cars per lane at its horizon; TrafficGenerator builds a car wall spaced by each car's own length, of any size, clear of the lane change either way
+    [Fact] // TrafficFlow queues pooled cars per lane at its horizon; TrafficGenerator builds a car wall spaced by each car's own length, of any size, clear of the lane change either way
     public void OtherGenerators()
     {
         var pm = Calm();
