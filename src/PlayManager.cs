@@ -363,7 +363,7 @@ public class PlayManager : MonoBehaviour
 		float obstacles_density = road_zone_current.obstacles_density;
 		float budget = free_length * obstacles_density;
 		float last_length = 0f;
-		float last_start = road_zone_current.section_begin.position.z + RoadZone.road_section_lenght;
+		float last_start = begin_z + RoadZone.road_section_lenght;
 		float spacing = 0f;
 		int last_line = 0;
 		int placed = 0;
@@ -413,7 +413,7 @@ public class PlayManager : MonoBehaviour
 				}
 				if (free)
 				{
-					if (start + length < road_zone_current.section_end.position.z)
+					if (start + length < end_z)
 					{
 						int line = 0;
 						// Up to 10 draws avoid the previous and the reserved lane; after 10 misses
@@ -453,7 +453,6 @@ public class PlayManager : MonoBehaviour
 
 	private rObstacle Obstacle_from_pool(bool tramplin_big)
 	{
-		int index = -1;
 		// The search starts at a random slot and wraps once, so every slot is checked; null is
 		// returned when none fits.
 		int start = Random.Range(0, obstacle_pool.Length);
@@ -467,7 +466,7 @@ public class PlayManager : MonoBehaviour
 			}
 			if (obstacle_pool[start + i] != null && (!obstacle_pool[start + i].tramplin_big || !road_zone_current.tramplin_limit) && ((tramplin_big && obstacle_pool[start + i].tramplin_big) || !tramplin_big || road_zone_current.tramplin_limit))
 			{
-				index = start + i;
+				int index = start + i;
 				obstacle = obstacle_pool[index];
 				obstacle_pool[index] = null;
 				break;
